@@ -17,7 +17,8 @@ public class GameOps : MonoBehaviour {
 	public static event onConfigLoadEvent onConfigLoad;
 
 
-	private const string apiURLPrefix="https://tools.gameops.example/";
+	private const string apiURLPrefixDefault="https://tools.gameops.example/";
+	private static string apiURLPrefix { get { return Environment.GetEnvironmentVariable("GAMEOPS_URL") ?? apiURLPrefixDefault; } }
 	private const string gameOpsVersion = "0.6.5";
 	private const string apiEventsLocation = "v2/events/";
 	private const string apiTokensLocation = "v1/game_data/";

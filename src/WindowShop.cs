@@ -30,7 +30,7 @@ public class WindowShop : MonoBehaviour {
 
 			transformItemList[i].FindChild("Text Title").GetComponent<Text>().text = Item.GetName(id).ToUpper();
 			transformItemList[i].FindChild("Text Description").GetComponent<Text>().text = Item.GetDescription(id);
-			if (id != Item.Id.FreeCooldown) {
+			if (id != Item.Id.Random) {
 				transformItemList[i].FindChild("Cost Display/Text").GetComponent<Text>().text = GlobalServices.ToCurrencyFormat(Item.GetCost(id));
 			}
 		}
@@ -55,7 +55,7 @@ public class WindowShop : MonoBehaviour {
 	void OnEnable () {
 		for (int i = 0; i < 4; i ++) {
 			Item.Id id = (Item.Id)i;
-			if (id != Item.Id.FreeCooldown) {
+			if (id != Item.Id.Random) {
 				transformItemList[i].FindChild("Button Buy").GetComponent<Button>().onClick.AddListener(OnClickBuyItem);
 			}else {
 				transformItemList[i].FindChild("Button Claim").GetComponent<Button>().onClick.AddListener(OnClickClaimFreeItem);
@@ -80,7 +80,7 @@ public class WindowShop : MonoBehaviour {
 	void OnDisable () {
 		for (int i = 0; i < 4; i ++) {
 			Item.Id id = (Item.Id)i;
-			if (id != Item.Id.FreeCooldown) {
+			if (id != Item.Id.Random) {
 				transformItemList[i].FindChild("Button Buy").GetComponent<Button>().onClick.RemoveListener(OnClickBuyItem);
 			}else {
 				transformItemList[i].FindChild("Button Claim").GetComponent<Button>().onClick.RemoveListener(OnClickClaimFreeItem);
