@@ -180,16 +180,8 @@ static partial class Scenes
 		windowList[(int)UI.WindowId.Completion] = Build.Window("Window Completion", canvas, "Button Close");
 		windowList[(int)UI.WindowId.Rating] = Build.Window("Window Rating", canvas, "Button Close", "Button Yes");
 
-		// The cheat sheet's switch: the gunner keeps firing at the locked target only while auto shoot is on.
 		GameObject cheatSheet = Build.Obj("Cheat Sheet", canvas, active: false);
 		cheatSheet.AddComponent<CheatSheet>();
-		Button autoShoot = Build.Btn("Button Auto Shoot", cheatSheet.transform);
-		Text autoShootText = Build.Txt("Text", autoShoot.transform, "AUTO SHOOT " + (CheatSheet.autoShoot ? "ON" : "OFF"));
-		autoShoot.onClick.AddListener(() =>
-		{
-			CheatSheet.autoShoot = !CheatSheet.autoShoot;
-			autoShootText.text = "AUTO SHOOT " + (CheatSheet.autoShoot ? "ON" : "OFF");
-		});
 		Build.Set(ui, "windowList", windowList);
 		Build.Set(ui, "canvas", canvas);
 		Build.Set(ui, "overlay", overlay);
