@@ -18,6 +18,12 @@ public class GameHost
 	{
 		// A start is a launch of the app: the loader runs again.
 		typeof(Loader).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(TelnotixDataLoader).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		// The game's rewarded and interstitial ads are on again at a launch.
+		foreach (string ads in new[] { "videoAdsEnabled", "interstitialAdsEnabled" })
+		{
+			typeof(Game).GetField(ads, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		}
 		Prefabs.Create();
 		EngineHost.RegisterScene("Title", Scenes.Title);
 		EngineHost.RegisterScene("Menu", Scenes.Menu);
@@ -120,6 +126,20 @@ public class GameHost
 	{
 		EngineHost.Advance(seconds);
 		return "waited " + Number(seconds);
+	}
+
+	// Quits as Unity does: OnApplicationPause(true) and OnApplicationQuit on live objects, then PlayerPrefs.Save.
+	public void Quit()
+	{
+		foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			foreach (string name in new[] { "OnApplicationPause", "OnApplicationQuit" })
+			{
+				MethodInfo m = b.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				m?.Invoke(b, m.GetParameters().Length == 1 ? new object[] { true } : null);
+			}
+		}
+		PlayerPrefs.Save();
 	}
 
 	// The screen: each active object under PATH (or every root), its world position, its text, and whether its button can be clicked.

@@ -25,6 +25,7 @@ public static class Program
 			}
 			Console.WriteLine(answer);
 		}
+		host.Quit();
 		return 0;
 	}
 }

@@ -1195,6 +1195,7 @@ public class Game : MonoBehaviour
 		boss.onCast -= OnBossCast;
 		boss.onDead -= OnBossDead;
 		targetList.Remove(boss);
+		CancelInvoke("OnBossSummon");
 		shootingArea.enabled = false;
 		AddCinematicOverlay();
 

@@ -302,6 +302,7 @@ public class UI : MonoBehaviour {
 				}
 				OpenWindow(WindowId.NewHero);
 				DisplayTeamStatus();
+				Data.Save();
 				Audio.PlaySfx("sfx window page");
 				break;
 			}

@@ -8,6 +8,11 @@ public static class Play
 {
 	public static GameHost Start(string prefs = null)
 	{
+		// GameOps is kept on this machine: with no server of the test's own it runs offline.
+		if (Environment.GetEnvironmentVariable("GAMEOPS_URL") == null)
+		{
+			Environment.SetEnvironmentVariable("GAMEOPS_URL", "http://127.0.0.1:9/");
+		}
 		EngineHost.Reset();
 		EngineHost.PlayerPrefsPath = prefs ?? NewPrefs();
 		GameHost host = new GameHost();
