@@ -49,6 +49,7 @@ public class StartTests
 		Assert.Equal(40, uid.Length);
 		Assert.True(Data.HasSavedData());
 		Assert.Equal(100, TelnotixDataLoader.config.GetNumber("stage_reward_1"));
+		Stage.Select(1);
 		Dialog.Start(Dialog.Type.Opening);
 		Assert.All(new[] { HeroStatus.GetName(Hero.Id.Rocketeer), EnemyStatus.GetName(Enemy.Id.Ghoul), RefugeeStatus.GetName(Refugee.Id.Super), Item.GetName(Item.Id.Robot),
 			Stage.GetCaption(31), Achievement.GetTitle(23), Ability.GetName(Ability.Id.Missile), GoldPack.GetDescription(GoldPack.Id.Pack3), UpgradeTree.GetTitle(UpgradeTree.Branch.Ability3, 4), Dialog.GetText() },
