@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Boss : MonoBehaviour, ITarget
+public class Boss : Target, ITarget
 {
 	public event System.Action<int> onHpChanged;
 	public event System.Action<Boss> onCast;
@@ -20,8 +20,6 @@ public class Boss : MonoBehaviour, ITarget
 
 	[SerializeField]
 	private int _maxHp = 3000;
-	[SerializeField]
-	private Vector2 size = new Vector2(2.0f, 3.0f);
 	[SerializeField]
 	private float castInterval = 8.0f;
 	[SerializeField]
@@ -53,6 +51,7 @@ public class Boss : MonoBehaviour, ITarget
 	private void Awake()
 	{
 		_hp = _maxHp;
+		size = new Vector2(2.0f, 3.0f);
 		lwf = transform.FindChild("LWF").GetComponent<LWFObject>();
 		_action = Action.Idle;
 	}
@@ -253,30 +252,6 @@ public class Boss : MonoBehaviour, ITarget
 		get
 		{
 			return !IsDead();
-		}
-	}
-
-	public Rect hitArea
-	{
-		get
-		{
-			return new Rect(transform.position.x - size.x / 2, transform.position.y, size.x, size.y);
-		}
-	}
-
-	public Vector2 hitPoint
-	{
-		get
-		{
-			return new Vector2(transform.position.x, transform.position.y + size.y / 2);
-		}
-	}
-
-	public Vector2 position
-	{
-		get
-		{
-			return (Vector2)transform.position;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Enemy : MonoBehaviour, ITarget
+public class Enemy : Target, ITarget
 {
 	public event System.Action<Enemy> onDead;
 	public event System.Action<Enemy> onCast;
@@ -48,7 +48,6 @@ public class Enemy : MonoBehaviour, ITarget
 	private State _state;
 	private int _hp;
 	private int _maxHp;
-	private Vector2 size;
 	private float speed;
 	private float speedMultiplier;
 	private float speedUpTime;
@@ -328,30 +327,6 @@ public class Enemy : MonoBehaviour, ITarget
 		get
 		{
 			return !IsDead() && transform.position.x < MainCamera.GetHalfWidth();
-		}
-	}
-
-	public Rect hitArea
-	{
-		get
-		{
-			return new Rect(transform.position.x - size.x / 2, transform.position.y, size.x, size.y);
-		}
-	}
-
-	public Vector2 hitPoint
-	{
-		get
-		{
-			return new Vector2(transform.position.x, transform.position.y + size.y / 2);
-		}
-	}
-
-	public Vector2 position
-	{
-		get
-		{
-			return (Vector2)transform.position;
 		}
 	}
 }

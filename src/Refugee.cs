@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Refugee : MonoBehaviour, ITarget
+public class Refugee : Target, ITarget
 {
 	public event System.Action<Refugee> onDead;
 
@@ -12,7 +12,6 @@ public class Refugee : MonoBehaviour, ITarget
 
 	private Id _id;
 	private bool dead;
-	private Vector2 size;
 	private float speed;
 	private float speedMultiplier;
 	private float stunTime;
@@ -179,30 +178,6 @@ public class Refugee : MonoBehaviour, ITarget
 		get
 		{
 			return !dead && transform.position.x < MainCamera.GetHalfWidth();
-		}
-	}
-
-	public Rect hitArea
-	{
-		get
-		{
-			return new Rect(transform.position.x - size.x / 2, transform.position.y, size.x, size.y);
-		}
-	}
-
-	public Vector2 hitPoint
-	{
-		get
-		{
-			return new Vector2(transform.position.x, transform.position.y + size.y / 2);
-		}
-	}
-
-	public Vector2 position
-	{
-		get
-		{
-			return (Vector2)transform.position;
 		}
 	}
 }

@@ -1,12 +1,11 @@
 using UnityEngine;
 
-public class Tomb : MonoBehaviour, ITarget
+public class Tomb : Target, ITarget
 {
 	public event System.Action<Tomb> onDestroy;
 
 	private int hp;
 	private int maxHp;
-	private Vector2 size;
 	private float stunTime;
 	private float stopTime;
 
@@ -89,30 +88,6 @@ public class Tomb : MonoBehaviour, ITarget
 		get
 		{
 			return hp > 0;
-		}
-	}
-
-	public Rect hitArea
-	{
-		get
-		{
-			return new Rect(transform.position.x - size.x / 2, transform.position.y, size.x, size.y);
-		}
-	}
-
-	public Vector2 hitPoint
-	{
-		get
-		{
-			return new Vector2(transform.position.x, transform.position.y + size.y / 2);
-		}
-	}
-
-	public Vector2 position
-	{
-		get
-		{
-			return (Vector2)transform.position;
 		}
 	}
 }
