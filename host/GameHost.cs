@@ -13,6 +13,12 @@ using UnityEngine.SceneManagement;
 // Plays Unity's part for the game: builds its scenes and prefabs, starts it, and taps, clicks, waits and looks as a player does.
 public class GameHost
 {
+	// Unity builds plugins into "Assembly-CSharp-firstpass", where GameOps looks for the ad SDK: that name is the assembly of the plugins' stand-ins.
+	static GameHost()
+	{
+		AppDomain.CurrentDomain.AssemblyResolve += (sender, request) => new AssemblyName(request.Name).Name == "Assembly-CSharp-firstpass" ? typeof(Heyzap.HeyzapAds).Assembly : null;
+	}
+
 	// Registers the scenes and prefabs, loads Title, waits (bounded) for the configuration, then goes to Menu as the title's tap does.
 	public string Start()
 	{

@@ -1883,6 +1883,7 @@ public class Game : MonoBehaviour
 		if (!Stage.IsSurvival())
 		{
 			Data.AddGold(totalGold);
+			Data.Save();
 		}
 		
 		windowSummary.transform.FindChild("Button Ok").GetComponent<Button>().enabled = false;

@@ -223,6 +223,9 @@ public class BattleTests
 		Assert.Equal(gold + total, Data.GetGold());
 		Assert.True(Stage.IsCleared(1) && Stage.IsUnlocked(2));
 		Assert.False(HeroStatus.IsAssigned(Hero.Id.Sniper) || HeroStatus.IsCooldownReady(Hero.Id.Sniper));
+		// The gold is saved at once: a new start on the same save has it.
+		Play.Start(EngineHost.PlayerPrefsPath);
+		Assert.Equal(gold + total, Data.GetGold());
 	}
 
 	// Gems by the life left: 18 or more 3, 10 or more 2, else 1.

@@ -107,6 +107,18 @@ public class GameOpsTests : IDisposable
 		Assert.False(PlayerPrefs.HasKey("GameOps-UnsentEvents:0"));
 	}
 
+	// GameOps finds the ad SDK under the plugins' assembly name and reports the interstitial a stage's summary shows.
+	[Fact]
+	public void TheSummarysInterstitialReachesTheServerAsAnAdEvent()
+	{
+		StartServer();
+		GameHost host = Play.Start(StartTests.Returning());
+		host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
+		StartTests.Until(host, () => GameObject.Find("Window Summary(Clone)") != null);
+		Until(() => Received("\"ad_type\":\"interstitial\",\"action\":\"hide\"") == 1);
+		Assert.Equal(1, Received("\"ad_type\":\"interstitial\",\"action\":\"show\""));
+	}
+
 	[Fact]
 	public void GameStateSavedGivesATokenAndLoadsBackWithTheConflictRule()
 	{

@@ -134,11 +134,19 @@ public class OutsideTests
 			host.Click("Canvas/Navigation/Button Upgrades", "Canvas/Window Upgrades/Details/Button Upgrade", "Canvas/Window Upgrades/Button Close");
 			host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
 			StartTests.Until(host, Summary);
+			Assert.Contains("[Heyzap] interstitial ad shown", log.ToString());
+			// A second stage won in the same session shows no interstitial (the game's frequency rule).
+			host.Wait(0.2f);
+			host.Click("Canvas/Window Summary(Clone)/Button Ok");
+			StartTests.Until(host, () => GameObject.Find("Top Menu") != null);
+			host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
+			StartTests.Until(host, Summary);
 		}
 		finally
 		{
 			Console.SetError(error);
 		}
+		Assert.Single(log.ToString().Split('\n'), l => l.Contains("[Heyzap] interstitial ad shown"));
 		foreach (string line in new[] { "launch api_key=YOUR_OMNIATA_API_KEY uid=" + PlayerPrefsX.GetString("uid") + " org=telnotix log_level=Debug", "track char_upgrade char=gunner status=damage level=1",
 			"track upgrade_tree branch=1 level=1", "track current_status stage_cleared=1 gold=100 gem=" + Data.GetGem() })
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Heyzap's HZIncentivizedAd: available once fetched; Show answers "show", "incentivized_result_complete", then "hide" on later frames.
+// Stand-in for Heyzap's HZIncentivizedAd: available once fetched; Show writes it to the log and answers "show", "incentivized_result_complete", then "hide" on later frames.
 namespace Heyzap
 {
 	public class HZIncentivizedAd
@@ -27,6 +27,7 @@ namespace Heyzap
 				return;
 			}
 			available = false;
+			UnityEngine.Debug.Log("[Heyzap] incentivized ad shown");
 			HeyzapAds.Answer(() => Notify("show"), () => Notify("incentivized_result_complete"), () => Notify("hide"));
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Heyzap's HZInterstitialAd: available once fetched; Show answers "show" then "hide" on later frames.
+// Stand-in for Heyzap's HZInterstitialAd: available once fetched (by itself when the SDK started with no options); Show writes it to the log and answers "show" then "hide" on later frames.
 namespace Heyzap
 {
 	public class HZInterstitialAd
@@ -26,7 +26,8 @@ namespace Heyzap
 			{
 				return;
 			}
-			available = false;
+			available = HeyzapAds.fetchesInterstitials;
+			UnityEngine.Debug.Log("[Heyzap] interstitial ad shown");
 			HeyzapAds.Answer(() => Notify("show"), () => Notify("hide"));
 		}
 

@@ -13,9 +13,17 @@ namespace Heyzap
 		private static readonly Queue<Action> pending = new Queue<Action>();
 		private static int armed;
 
+		// Started with no options, the SDK fetches interstitials by itself: at the start and after each one is shown.
+		internal static bool fetchesInterstitials;
+
 		public static void Start(string publisherKey, int options)
 		{
 			UnityEngine.Debug.Log("[Heyzap] started publisher=" + publisherKey + " options=" + options);
+			fetchesInterstitials = options == FLAG_NO_OPTIONS;
+			if (fetchesInterstitials)
+			{
+				HZInterstitialAd.Fetch();
+			}
 		}
 
 		// Queues listener answers; each is given on its own frame, the first on a frame after this one.
