@@ -80,24 +80,36 @@ public class GameHost
 		}
 	}
 
-	// Taps the button at PATH (from its scene root) as a finger does, when it can be tapped.
+	// Taps the button at PATH (from its scene root) as a finger does, when it can be tapped: pressed for about 0.2 s, the button answers the release.
 	public string Click(string path)
 	{
 		GameObject obj = FindPath(path);
-		string why = obj == null ? "not found" : !obj.activeInHierarchy ? "inactive" : null;
-		Button button = obj == null ? null : First(obj.GetComponents<Button>());
+		string why = Unclickable(obj);
 		if (why == null)
 		{
-			why = button == null ? "no button" : !button.enabled ? "disabled" : !Interactable(button) ? "not interactable" : null;
+			EventSystem.current.SetSelectedGameObject(obj);
+			EngineHost.Advance(0.2f);
+			why = Unclickable(obj);
 		}
 		if (why != null)
 		{
 			return "cannot click " + path + ": " + why;
 		}
-		EventSystem.current.SetSelectedGameObject(obj);
-		button.onClick.Invoke();
+		First(obj.GetComponents<Button>()).onClick.Invoke();
 		EngineHost.Frame();
 		return "clicked " + path;
+	}
+
+	static string Unclickable(GameObject obj)
+	{
+		string why = obj == null ? "not found" : !obj.activeInHierarchy ? "inactive" : null;
+		Button button = why == null ? First(obj.GetComponents<Button>()) : null;
+		if (why == null)
+		{
+			why = button == null ? "no button" : !button.enabled ? "disabled" : !Interactable(button) ? "not interactable" : null;
+		}
+		GameObject cover = why == null ? Cover(obj, obj.transform.position) : null;
+		return cover != null ? "covered by " + cover.name : why;
 	}
 
 	// Presses and releases the pointer at world point (x, y) on the game's shooting area.
@@ -112,6 +124,11 @@ public class GameHost
 		if (why != null)
 		{
 			return "cannot tap: the shooting area is " + (area == null ? "missing" : why);
+		}
+		GameObject cover = Cover(area.gameObject, new Vector3(x, y, 0));
+		if (cover != null)
+		{
+			return "cannot tap: covered by " + cover.name;
 		}
 		Vector3 screen = new Vector3((x + 9.6f) * 100, (y + 5.4f) * 100, 0);
 		EngineHost.MousePosition = screen;
@@ -187,7 +204,7 @@ public class GameHost
 		Button button = First(obj.GetComponents<Button>());
 		if (button != null)
 		{
-			screen.Append(!button.enabled ? " [disabled]" : !Interactable(button) ? " [not interactable]" : " [click]");
+			screen.Append(" [").Append(Unclickable(obj) ?? "click").Append(']');
 		}
 		screen.Append('\n');
 		for (int i = 0; i < obj.transform.childCount; i++)
@@ -232,6 +249,40 @@ public class GameHost
 			}
 		}
 		return matches.Count > 0 ? matches[0].gameObject : null;
+	}
+
+	// As Unity's UI raycast: the topmost active image over the point drawn later in the canvas than obj and what it holds, which catches the pointer there.
+	static GameObject Cover(GameObject obj, Vector3 point)
+	{
+		List<Transform> order = new List<Transform>();
+		Drawn(obj.transform.root, order);
+		GameObject cover = null;
+		for (int i = order.IndexOf(obj.transform) + 1; i < order.Count; i++)
+		{
+			Image image = First(order[i].GetComponents<Image>());
+			if (image != null && image.enabled && image.gameObject.activeInHierarchy && !order[i].IsChildOf(obj.transform) && Over(order[i], point))
+			{
+				cover = order[i].gameObject;
+			}
+		}
+		return cover;
+	}
+
+	// The canvas's drawing order: each object before what it holds, later siblings over earlier ones.
+	static void Drawn(Transform t, List<Transform> order)
+	{
+		order.Add(t);
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Drawn(t.GetChild(i), order);
+		}
+	}
+
+	static bool Over(Transform t, Vector3 point)
+	{
+		Vector2 size = ((RectTransform)t).sizeDelta;
+		Vector3 scale = t.lossyScale;
+		return Mathf.Abs(point.x - t.position.x) * 2 < size.x * scale.x && Mathf.Abs(point.y - t.position.y) * 2 < size.y * scale.y;
 	}
 
 	// As Unity's Selectable: interactable, and no CanvasGroup above it says otherwise.

@@ -62,6 +62,15 @@ static class Build
 		return window;
 	}
 
+	// A full-screen overlay (a prefab, or inactive under parent until shown): its image catches the pointer over what is drawn before it.
+	public static GameObject Overlay(string name, Transform parent)
+	{
+		GameObject overlay = parent == null ? EngineHost.CreatePrefab(name) : Obj(name, parent, active: false);
+		overlay.AddComponent<Image>();
+		overlay.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
+		return overlay;
+	}
+
 	public static Transform Camera()
 	{
 		Camera camera = Obj<Camera>("Main Camera", null);
@@ -151,7 +160,7 @@ static partial class Scenes
 		}
 		Build.Btn("Button Cheat", canvas, -900, 480);
 
-		GameObject overlay = Build.Obj("Overlay", canvas, active: false);
+		GameObject overlay = Build.Overlay("Overlay", canvas);
 		GameObject[] windowList = new GameObject[10];
 		GameObject team = windowList[(int)UI.WindowId.Team] = Build.Window("Window Team", canvas, "Button Close");
 		Build.Set(team.AddComponent<WindowTeam>(), "tutorial", Tutorial(team.transform, 0, -150));
@@ -159,7 +168,7 @@ static partial class Scenes
 		Build.Set(upgrades.AddComponent<WindowUpgrades>(), "tutorial", Tutorial(upgrades.transform, 0, -150));
 		GameObject shop = windowList[(int)UI.WindowId.Shop] = Build.Window("Window Shop", canvas, "Button Close");
 		WindowShop windowShop = shop.AddComponent<WindowShop>();
-		Build.Set(windowShop, "overlay", Build.Obj("Overlay", shop.transform, active: false));
+		Build.Set(windowShop, "overlay", Build.Overlay("Overlay", shop.transform));
 		GameObject claim = Build.Window("Window Claim", shop.transform, "Button Close");
 		Transform content = Build.Obj("Content", claim.transform).transform;
 		Build.Txt("Text", content);
@@ -173,7 +182,7 @@ static partial class Scenes
 		WindowStageInfo windowStageInfo = stageInfo.AddComponent<WindowStageInfo>();
 		Build.Set(windowStageInfo, "transitionPrefab", Prefabs.transition);
 		Build.Set(windowStageInfo, "tutorial", Tutorial(stageInfo.transform, -500, 0));
-		Build.Set(windowStageInfo, "overlay", Build.Obj("Overlay", stageInfo.transform, active: false));
+		Build.Set(windowStageInfo, "overlay", Build.Overlay("Overlay", stageInfo.transform));
 		Build.Set(windowStageInfo, "windowSkip", Build.Window("Window Skip", stageInfo.transform, "Button Close", "Button Ads", "Button Gold", "Button Gold Disabled"));
 		windowList[(int)UI.WindowId.Settings] = Build.Window("Window Settings", canvas, "Button Close", "Button Confirm", "Button Title");
 		windowList[(int)UI.WindowId.NewHero] = Build.Window("Window New Hero", canvas, "Button Close");

@@ -86,8 +86,8 @@ static class Prefabs
 			Register("Window " + name, Build.Window("Window " + name, null, "Button Ok"));
 		}
 		Register("Message Box", With<MessageBox>(Build.Window("Message Box", null, "Button Yes", "Button No")));
-		Register("Dialog Overlay", With<Button>(Make("Dialog Overlay")));
-		Register("Cinematic Overlay", Make("Cinematic Overlay"));
+		Register("Dialog Overlay", With<Button>(Build.Overlay("Dialog Overlay", null)));
+		Register("Cinematic Overlay", Build.Overlay("Cinematic Overlay", null));
 
 		Register("Victory", VictoryPrefab());
 		Register("Miniboss", Animated("Miniboss", "miniboss"));
@@ -139,7 +139,7 @@ static class Prefabs
 		Build.Obj<MultiImage>("Image", dialogBox.transform, -100, 0);
 		Build.Txt("Text", dialogBox.transform);
 		set("dialogBox", dialogBox);
-		set("overlay", Make("Overlay"));
+		set("overlay", Build.Overlay("Overlay", null));
 		set("iconFinger", Make("Icon Finger"));
 		return prefabs;
 	}

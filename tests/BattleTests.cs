@@ -74,13 +74,13 @@ public class BattleTests
 		}
 	}
 
-	static void Until(GameHost host, Func<bool> done, Action each = null)
+	static void Until(GameHost host, Func<bool> done, Action each = null, float step = 0.25f)
 	{
-		for (float t = 0; !done(); t += 0.25f)
+		for (float t = 0; !done(); t += step)
 		{
 			Assert.True(t < 120, "timed out");
 			each?.Invoke();
-			host.Wait(0.25f);
+			host.Wait(step);
 		}
 	}
 
@@ -249,9 +249,8 @@ public class BattleTests
 		GameHost host = Engage(1);
 		Through(host, 2);
 		Set("life", 1);
-		Until(host, () => Shown("Canvas/Window Second Chance(Clone)"));
-		host.Wait(0.2f);
-		Assert.Equal(0, Time.timeScale);
+		// Yes as soon as the window opens, before its pause comes: the tap lasts past the pause, and Yes ends it.
+		Until(host, () => Shown("Canvas/Window Second Chance(Clone)"), step: 0.02f);
 		host.Click("Canvas/Window Second Chance(Clone)/Button Yes");
 		host.Wait(0.5f);
 		Assert.Equal("05 / 20", Life());
@@ -266,6 +265,8 @@ public class BattleTests
 		Assert.True(Music().volume < 1);
 		host.Wait(1.2f);
 		Assert.Equal(1, Music().volume);
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal("cannot click " + Hud + "Top/Button Items: covered by Overlay(Clone)", host.Click(Hud + "Top/Button Items"));
 		host.Click(Summary + "Button Ok");
 		Until(host, () => Shown("Canvas/Map"));
 		Assert.False(Stage.IsCleared(1));
@@ -290,9 +291,11 @@ public class BattleTests
 		host.Click("Canvas/Window Pause(Clone)/Button Quit");
 		host.Wait(0.2f);
 		host.Click("Canvas/Message Box(Clone)/Button Yes");
-		host.Wait(0.5f);
 		Assert.False(Shown("Canvas/Window Second Chance(Clone)"));
 		Assert.True(Shown(Summary + "Content/Status/Failed"));
+		// Ok at once, before the summary's pause comes: the tap lasts past it and the menu comes.
+		host.Click(Summary + "Button Ok");
+		Until(host, () => Shown("Canvas/Map"));
 	}
 
 	[Fact]

@@ -83,6 +83,10 @@ public class FinalStageTests
 		HashSet<string> seen = new HashSet<string>();
 		Until(host, () => Find<Boss>() != null && Find<Boss>().action == Boss.Action.Roar, speakers, seen);
 		Assert.StartsWith("cannot tap", host.Tap(5.9f, 0.3f));
+		foreach (string button in new[] { "Top/Button Items", "Bottom/Ability Display/Button Missile" })
+		{
+			Assert.EndsWith("covered by Cinematic Overlay(Clone)", host.Click("Canvas/HUD/" + button));
+		}
 		BattleStart(host, speakers, seen);
 
 		// Only the gunner is in the team: the Sniper's and the Rocketeer's lines are skipped.

@@ -63,7 +63,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void Look_ShowsTextsAndClickable_ClickRefusesMissingInactiveDisabledNotInteractable()
+	public void Look_ShowsTextsAndClickable_ClickRefusesMissingInactiveDisabledNotInteractableCovered()
 	{
 		GameHost host = Play.Start();
 		string menu = host.Look();
@@ -78,6 +78,9 @@ public class StartTests
 		string upgrade = "Canvas/Window Team/Upgrades Display/Details/Button Upgrade";
 		host.Click("Canvas/Navigation/Button Team", upgrade);
 		Assert.Equal(100, Data.GetGold());
+		// The open window's overlay catches the taps on what lies under it.
+		Assert.Equal("cannot click Canvas/Navigation/Button Team: covered by Overlay", host.Click("Canvas/Navigation/Button Team"));
+		Assert.Contains("Button Team (-6, -4.6) [covered by Overlay]", host.Look("Canvas/Navigation"));
 		Assert.EndsWith("not interactable", host.Click(upgrade));
 		Assert.Equal(100, Data.GetGold());
 	}
