@@ -136,7 +136,6 @@ public class OutsideTests
 			StartTests.Until(host, Summary);
 			Assert.Contains("[Heyzap] interstitial ad shown", log.ToString());
 			// A second stage won in the same session shows no interstitial (the game's frequency rule).
-			host.Wait(0.2f);
 			host.Click("Canvas/Window Summary(Clone)/Button Ok");
 			StartTests.Until(host, () => GameObject.Find("Top Menu") != null);
 			host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
