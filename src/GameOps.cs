@@ -414,7 +414,7 @@ public class GameOps : MonoBehaviour {
 			}
 			_gameConfig = _gameOpsData.GetObject ("gameConfig");
 			
-			_gameOpsData.Add ("configMd5", res["config_md5"].Str);
+			if (res.ContainsKey("config_md5")){ _gameOpsData.Add ("configMd5", res["config_md5"].Str); }
 			_gameOpsData.Add ("gameConfigForVersion", _gameVersion);
 			
 			if (res.ContainsKey("google_public_key")){
@@ -431,7 +431,7 @@ public class GameOps : MonoBehaviour {
 			
 			persistData ();
 			
-			_status = GameOpsStatus.INITIALIZED;
+			_status = res.ContainsKey("error_msg") ? GameOpsStatus.UNINITIALIZED : GameOpsStatus.INITIALIZED;
 			
 			reportUnsentEvents();
 			
@@ -445,7 +445,7 @@ public class GameOps : MonoBehaviour {
 		}else{
 			_status = GameOpsStatus.UNINITIALIZED;
 			error ("Error loading config: " + w.error);
-			_gameOpsData.Add("userId", GenerateRandomString(12));
+			if (_userId == null) { _gameOpsData.Add("userId", GenerateRandomString(12)); }
 			persistData ();
 			_userId = _gameOpsData["userId"].Str;
 		}
@@ -466,7 +466,7 @@ public class GameOps : MonoBehaviour {
 		Type usingInAppPurchase =  Type.GetType ("GameOpsExtras.InAppPurchase");
 		if (usingInAppPurchase != null) {
 			System.Reflection.MethodInfo Init = usingInAppPurchase.GetMethod("Init");
-			Init.Invoke(null, new object[]{_gameOpsData["googlePublicKey"].Str, false});
+			Init.Invoke(null, new object[]{_gameOpsData.ContainsKey("googlePublicKey") ? _gameOpsData["googlePublicKey"].Str : "", false});
 		}
 		
 		Type usingFB =  Type.GetType ("FB");
@@ -602,6 +602,9 @@ public class GameOps : MonoBehaviour {
 			}
 			reportEvent("load_game_state", new object[]{"previous_uuid", previous_uuid});
 			callback(result);
+		}else{
+			error ("Error loadGameState: " + w.error);
+			callback(localGameState);
 		}
 	}
 	
@@ -694,7 +697,7 @@ public class GameOps : MonoBehaviour {
 		if (_movesDuration.Count > 0) {
 			both.AddRange (new object[]{
 				"moves_duration", String.Join (",", _movesDuration.ConvertAll<string> (delegate(double x) {
-					return Math.Round (x / 1000, 2).ToString ();
+					return Math.Round (x / 1000, 2).ToString (System.Globalization.CultureInfo.InvariantCulture);
 				}).ToArray ())
 			});
 			_movesDuration.Clear ();
@@ -815,6 +818,10 @@ public class GameOps : MonoBehaviour {
 				eventObj.Add ((string)list[i], (JSONObject)list[i+1]);
 			} else if (list[i+1].GetType() == typeof(int)) {
 				eventObj.Add ((string)list[i], (double)(int)list[i+1]);
+			} else if (list[i+1].GetType() == typeof(bool)) {
+				eventObj.Add ((string)list[i], (bool)list[i+1]);
+			} else if (list[i+1].GetType() == typeof(float) || list[i+1].GetType() == typeof(long)) {
+				eventObj.Add ((string)list[i], Convert.ToDouble(list[i+1]));
 			} else if (list[i+1].GetType() == typeof(double)) {
 				if (double.IsNaN((double)list [i+1])) {
 					eventObj.Add ((string)list [i], "NaN");
@@ -1022,6 +1029,7 @@ public class GameOps : MonoBehaviour {
 		}
 		gameOpsData.Add("userEmail", email);
 		PlayerPrefs.SetString("GameOps", gameOpsData.ToString());
+		if (_gameOpsData != null) { _gameOpsData.Add("userEmail", email); }
 		
 		WWWForm request = new WWWForm();
 		request.AddField("domain", _domain);

@@ -82,13 +82,37 @@ public class GameOpsTests : IDisposable
 		Play.Start(prefs).Quit();
 		Assert.Equal(1, Received("config for user " + UserId() + " version 1.0.1 (sent)"));
 		Assert.Equal(60000, GoldPack.GetValue(GoldPack.Id.Pack1));
+		string id = UserId();
 		StopServer();
+		// Offline, the player keeps the user id he has.
 		Play.Start(prefs);
+		Assert.Equal(id, UserId());
 		Assert.Equal(60000, GoldPack.GetValue(GoldPack.Id.Pack1));
 		PlayerPrefs.SetString("GameOps", PlayerPrefs.GetString("GameOps").Replace("\"gameConfigForVersion\":\"1.0.1\"", "\"gameConfigForVersion\":\"0.9\""));
 		PlayerPrefs.Save();
 		Play.Start(prefs);
 		Assert.Equal(50000, GoldPack.GetValue(GoldPack.Id.Pack1));
+		// A server that answers with an error: the game starts on the config it has, GameOps stays uninitialised.
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Start();
+		try
+		{
+			listener.BeginGetContext(result =>
+			{
+				HttpListenerResponse response = listener.EndGetContext(result).Response;
+				byte[] answer = System.Text.Encoding.UTF8.GetBytes("{\"error_msg\":\"unknown domain\"}");
+				response.OutputStream.Write(answer, 0, answer.Length);
+				response.Close();
+			}, null);
+			Play.Start(prefs);
+			Assert.Equal(GameOps.GameOpsStatus.UNINITIALIZED, GameOps.Status);
+			Assert.Equal(50000, GoldPack.GetValue(GoldPack.Id.Pack1));
+		}
+		finally
+		{
+			listener.Close();
+		}
 	}
 
 	[Fact]
@@ -139,6 +163,10 @@ public class GameOpsTests : IDisposable
 		GameOps.LoadGameState(first, s => loaded = s, "{\"gold\":5}", (l, s) => l + s);
 		Until(() => loaded != null);
 		Assert.Equal("{\"gold\":5}{\"gold\":1}", loaded);
+		// Its three uses are spent: the load fails and gives back the local state.
+		loaded = null;
+		GameOps.LoadGameState(first, s => loaded = s, "{\"gold\":5}");
+		Until(() => loaded == "{\"gold\":5}");
 		Until(() => Received("\"event_type\":\"load_game_state\",") == 3 && Received("\"event_type\":\"saved_game_state\",") == 2);
 	}
 
