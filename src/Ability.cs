@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -55,8 +56,8 @@ public class Ability : MonoBehaviour
 			unlockingStageList[index] = int.Parse(xmlAbility.Element("unlockingstage").Value);
 			damageList[index] = int.Parse(xmlAbility.Element("damage").Value);
 			var splittedRadius = xmlAbility.Element("radius").Value.Split(new char[] { ',' });
-			radiusList[index] = new Vector2(float.Parse(splittedRadius[0]), float.Parse(splittedRadius[1]));
-			durationList[index] = float.Parse(xmlAbility.Element("duration").Value);
+			radiusList[index] = new Vector2(float.Parse(splittedRadius[0], CultureInfo.InvariantCulture), float.Parse(splittedRadius[1], CultureInfo.InvariantCulture));
+			durationList[index] = float.Parse(xmlAbility.Element("duration").Value, CultureInfo.InvariantCulture);
 			chanceList[index] = int.Parse(xmlAbility.Element("chance").Value);
 			countList[index] = int.Parse(xmlAbility.Element("count").Value);
 		}

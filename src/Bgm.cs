@@ -27,6 +27,8 @@ public class Bgm : MonoBehaviour
 	
 	public void Play(AudioClip clip, bool loop)
 	{
+		fading = false;
+		source.volume = 1.0f;
 		source.clip = clip;
 		source.loop = loop;
 		source.Play();

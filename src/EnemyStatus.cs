@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -54,10 +55,10 @@ public class EnemyStatus
 			System.Collections.Generic.IEnumerable<XElement> enumerable3 = xElement.Element("statuslist").Elements("status");
 			for (int k = 0; k < 4; k++)
 			{
-				statusValuesList[i, k] = float.Parse(enumerable3.ElementAt(k).Value);
+				statusValuesList[i, k] = float.Parse(enumerable3.ElementAt(k).Value, CultureInfo.InvariantCulture);
 			}
-			float x = float.Parse(xElement.Element("width").Value);
-			float y = float.Parse(xElement.Element("height").Value);
+			float x = float.Parse(xElement.Element("width").Value, CultureInfo.InvariantCulture);
+			float y = float.Parse(xElement.Element("height").Value, CultureInfo.InvariantCulture);
 			sizeList[i] = new Vector2(x, y);
 		}
 	}

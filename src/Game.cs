@@ -126,6 +126,9 @@ public class Game : MonoBehaviour
 
 	private static bool videoAdsEnabled = true;
 	private static bool interstitialAdsEnabled = true;
+	//When the ads come back (scaled time): their timers go with the scene and are set again at the next Start
+	private static float videoAdsTime;
+	private static float interstitialAdsTime;
 
 	private void Start ()
 	{
@@ -330,6 +333,16 @@ public class Game : MonoBehaviour
 
 		Audio.FadeBgm(Bgm.FadeType.In);
 		HZIncentivizedAd.Fetch();
+
+		if (!videoAdsEnabled)
+		{
+			Invoke("EnableVideoAds", videoAdsTime - Time.time);
+		}
+
+		if (!interstitialAdsEnabled)
+		{
+			Invoke("EnableInterstitialAds", interstitialAdsTime - Time.time);
+		}
 	}
 
 	private void OnDestroy ()
@@ -659,7 +672,7 @@ public class Game : MonoBehaviour
 					}
 				}
 
-				return;
+				continue;
 			}
 		}
 
@@ -1049,7 +1062,7 @@ public class Game : MonoBehaviour
 
 				if (Random.IsSuccess(rocketeer.criticalChance))
 				{
-					damage *= 2;
+					damage = (int)(damage * criticalMultiplier);
 					AddLabel(LabelType.Critical, position2);
 					Achievement.Submit(19, Achievement.Type.Sum, 1);
 					Audio.PlaySfx("sfx critical " + Random.GetInteger(1, 2));
@@ -1558,7 +1571,7 @@ public class Game : MonoBehaviour
 			for (int i = 1; i < hud.buttonItemList.Length; i++)
 			{
 				float duration = i * 0.3f;
-				Tween.FadeTo(hud.buttonItemList[i].gameObject, 0.0f, duration);
+				Tween.FadeTo(hud.buttonItemList[i].gameObject, 1.0f, duration);
 				Tween.MoveTo(hud.buttonItemList[i].gameObject, hud.buttonItemList[i].transform.position - new Vector3(0, 1.65f + ((i - 1) * 1.35f), 0), duration);
 			}
 		}
@@ -1865,7 +1878,8 @@ public class Game : MonoBehaviour
 		{
 			HZInterstitialAd.Show();
 			interstitialAdsEnabled = false;
-			Invoke("EnableInterstitialAds", (float)TelnotixDataLoader.config.GetNumber("interstitial_ads_frequency_minutes") * 60);
+			interstitialAdsTime = Time.time + (float)TelnotixDataLoader.config.GetNumber("interstitial_ads_frequency_minutes") * 60;
+			Invoke("EnableInterstitialAds", interstitialAdsTime - Time.time);
 		}
 
 		string methodName = "current_status";
@@ -1906,6 +1920,10 @@ public class Game : MonoBehaviour
 					windowSummary.transform.FindChild("Tutorial").gameObject.SetActive(false);
 					windowSummary.transform.Find("Content/Total/Text Title").GetComponent<Text>().text = "TOTAL" + " (+" + Data.GetExtraGoldPercentage() + "%)";
 					windowSummary.transform.Find("Content/Total/Text").GetComponent<NumberAnimator>().StartAnimate(baseGold, totalGold, 1);
+				}
+				else if (adState.Equals("hide") || adState.Equals("failed"))
+				{
+					Audio.Unpause();
 				}
 			};
 
@@ -2156,7 +2174,12 @@ public class Game : MonoBehaviour
 					life = (int)TelnotixDataLoader.config.GetNumber("second_chance_hp");
 					DisplayLife();
 					videoAdsEnabled = false;
-					Invoke("EnableVideoAds", (float)TelnotixDataLoader.config.GetNumber("video_ads_frequency_minutes") * 60);
+					videoAdsTime = Time.time + (float)TelnotixDataLoader.config.GetNumber("video_ads_frequency_minutes") * 60;
+					Invoke("EnableVideoAds", videoAdsTime - Time.time);
+				}
+				else if (adState.Equals("hide") || adState.Equals("failed"))
+				{
+					Audio.Unpause();
 				}
 			};
 
@@ -2241,10 +2264,17 @@ public class Game : MonoBehaviour
 	private void RemoveOverlay ()
 	{
 		Object.Destroy(overlay);
+		overlay = null;
 	}
 
 	private void OnUnlockAchievement (int id)
 	{
+		if (windowAchievementUnlock != null)
+		{
+			CancelInvoke("CloseWindowAchievementUnlock");
+			CloseWindowAchievementUnlock();
+		}
+
 		windowAchievementUnlock = (Object.Instantiate(Resources.Load("Prefabs/Window Achievement Unlock")) as GameObject);
 		windowAchievementUnlock.transform.SetParent(canvas, false);
 		windowAchievementUnlock.transform.FindChild("Icon").GetComponent<MultiImage>().index = id;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -29,7 +30,7 @@ public class GoldPack
 			var xmlGoldPack = xmlGoldPackList.ElementAt(index);
 			descriptionList[index] = xmlGoldPack.Element("description").Value.Trim();
 			valueList[index] = int.Parse(xmlGoldPack.Element("value").Value);
-			costList[index] = float.Parse(xmlGoldPack.Element("cost").Value);
+			costList[index] = float.Parse(xmlGoldPack.Element("cost").Value, CultureInfo.InvariantCulture);
 		}
 	}
 	

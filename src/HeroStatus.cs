@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -73,13 +74,13 @@ public class HeroStatus
 				{
 					if(stat != (int)Status.Skill)
 					{
-						statusValueList[index, stat, lvl] = float.Parse(xmlHeroValueList.ElementAt(lvl).Value);
+						statusValueList[index, stat, lvl] = float.Parse(xmlHeroValueList.ElementAt(lvl).Value, CultureInfo.InvariantCulture);
 					}
 					else
 					{
 						var splittedValue = xmlHeroValueList.ElementAt(lvl).Value.Split(new char[] { ',' });
-						statusValueList[index, stat, lvl] = float.Parse(splittedValue[0]);
-						statusValueList[index, stat+1, lvl] = float.Parse(splittedValue[1]);
+						statusValueList[index, stat, lvl] = float.Parse(splittedValue[0], CultureInfo.InvariantCulture);
+						statusValueList[index, stat+1, lvl] = float.Parse(splittedValue[1], CultureInfo.InvariantCulture);
 					}
 				}
 				var xmlHeroCostList = xmlHeroStatus.Element("costlist").Elements("cost");

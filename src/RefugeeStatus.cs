@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -38,10 +39,10 @@ public class RefugeeStatus
 			var xmlRefugee = xmlRefugeeList.ElementAt(index);
 			nameList[index] = xmlRefugee.Element("name").Value.Trim();
 			descriptionList[index] = xmlRefugee.Element("description").Value.Trim();
-			speedList[index] = float.Parse(xmlRefugee.Element("speed").Value);
+			speedList[index] = float.Parse(xmlRefugee.Element("speed").Value, CultureInfo.InvariantCulture);
 			lifeRewardList[index] = int.Parse(xmlRefugee.Element("life").Value);
-			goldPercentageRewardList[index] = float.Parse(xmlRefugee.Element("gold").Value);
-			sizeList[index] = new Vector2(float.Parse(xmlRefugee.Element("width").Value), float.Parse(xmlRefugee.Element("height").Value));
+			goldPercentageRewardList[index] = float.Parse(xmlRefugee.Element("gold").Value, CultureInfo.InvariantCulture);
+			sizeList[index] = new Vector2(float.Parse(xmlRefugee.Element("width").Value, CultureInfo.InvariantCulture), float.Parse(xmlRefugee.Element("height").Value, CultureInfo.InvariantCulture));
 		}
 	}
 	

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -51,7 +52,7 @@ public class Stage
 			var xmlStage = xmlStageList.ElementAt(stage - 1);
 			captionList[stage] = xmlStage.Element("caption").Value.Trim();
 			descriptionList[stage] = xmlStage.Element("description").Value.Trim();
-			intervalList[stage] = float.Parse(xmlStage.Element("interval").Value);
+			intervalList[stage] = float.Parse(xmlStage.Element("interval").Value, CultureInfo.InvariantCulture);
 			enemyList[stage] = xmlStage.Element("enemylist").Value
 				.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(value => (Enemy.Id)Enum.Parse(typeof(Enemy.Id), value.Trim()))

@@ -135,6 +135,10 @@ public class UI : MonoBehaviour {
 	}
 
 	void OnUnlockAchievement (int id) {
+		if (windowAchievementUnlock != null) {
+			CancelInvoke("CloseWindowAchievementUnlock");
+			CloseWindowAchievementUnlock();
+		}
 		windowAchievementUnlock = Instantiate(windowAchievementUnlockPrefab);
 		windowAchievementUnlock.transform.SetParent(canvas, false);
 		windowAchievementUnlock.transform.FindChild("Icon").GetComponent<MultiImage>().index = id;
@@ -146,7 +150,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void CloseWindowAchievementUnlock () {
-		windowAchievementUnlock.GetComponent<WindowTween>().Hide(destroy:false);
+		windowAchievementUnlock.GetComponent<WindowTween>().Hide(destroy:true);
 	}
 
 	void DisplayStage () {
@@ -310,7 +314,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void CheckGameCompletion () {
-		if (!Data.completionIntroduced && Stage.GetUnlockedCount() == 31) {
+		if (windowId == WindowId.None && !Data.completionIntroduced && Stage.GetUnlockedCount() == 31) {
 			OpenWindow(WindowId.Completion);
 			Data.completionIntroduced = true;
 			Data.Save();
@@ -318,7 +322,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void CheckRatingPopup () {
-		if (!Data.ratingIntroduced && Stage.GetClearedCount() >= 5) {
+		if (windowId == WindowId.None && !Data.ratingIntroduced && Stage.GetClearedCount() >= 5) {
 			OpenWindow(WindowId.Rating);
 			Data.ratingIntroduced = true;
 			Data.Save();

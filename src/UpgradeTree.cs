@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -34,7 +35,7 @@ public class UpgradeTree {
 				XElement levelElement = levelElements.ElementAt<XElement>(j-1);
 				titleList[i, j] = levelElement.Element("title").Value.Trim();
 				descriptionList[i, j] = levelElement.Element("description").Value.Trim();
-				valueList[i, j] = float.Parse(levelElement.Element("value").Value);
+				valueList[i, j] = float.Parse(levelElement.Element("value").Value, CultureInfo.InvariantCulture);
 				costList[i, j] = int.Parse(levelElement.Element("cost").Value);
 				descriptionList[i, j] = descriptionList[i, j].Replace("{value}", valueList[i, j].ToString());
 			}

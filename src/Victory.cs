@@ -17,7 +17,7 @@ public class Victory : MonoBehaviour {
 		this.noGem = noGem;
 
 		totalGem = gem;
-		gem = 0;
+		this.gem = 0;
 
 		transform.FindChild("Shine").gameObject.SetActive(false);
 

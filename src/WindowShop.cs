@@ -183,6 +183,8 @@ public class WindowShop : MonoBehaviour {
 					Item.ClaimFree();
 					claimCount = (int)TelnotixDataLoader.config.GetNumber("free_item_qty");
 					GetFreeItem();
+				} else if (adState.Equals("hide") || adState.Equals("failed")) {
+					Audio.Unpause();
 				}
 			};
 			HZIncentivizedAd.SetDisplayListener(listener);
@@ -291,6 +293,8 @@ public class WindowShop : MonoBehaviour {
 					Audio.Unpause();
 					GoldPack.ClaimFree();
 					GetFreeGold();
+				} else if (adState.Equals("hide") || adState.Equals("failed")) {
+					Audio.Unpause();
 				}
 			};
 			HZIncentivizedAd.SetDisplayListener(listener);

@@ -219,7 +219,7 @@ public class WindowStageInfo : MonoBehaviour
 		skipAds.GetComponent<Button>().interactable = adsReady;
 		skipAds.GetComponent<Button>().onClick.AddListener (OnClickSkipAds);
 
-		if (HeroStatus.GetSkipCost (selectedHeroId) < Data.GetGold ())
+		if (HeroStatus.GetSkipCost (selectedHeroId) <= Data.GetGold ())
 		{
 			skipGold.SetActive (true);
 			skipGoldDisabled.SetActive (false);
@@ -304,6 +304,10 @@ public class WindowStageInfo : MonoBehaviour
 					Audio.Unpause ();
 					HeroStatus.SkipCooldown (selectedHeroId);
 					CloseWindowSkip ();
+				}
+				else if (adState.Equals ("hide") || adState.Equals ("failed"))
+				{
+					Audio.Unpause ();
 				}
 			};
 			Heyzap.HZIncentivizedAd.SetDisplayListener (listener);

@@ -38,6 +38,8 @@ public class WindowTeam : MonoBehaviour
 	{
 		for (int i = 0; i < 3; ++i)
 		{
+			transformHeroList [i].FindChild ("Locked").gameObject.SetActive (!HeroStatus.IsUnlocked ((Hero.Id) i));
+
 			if (HeroStatus.IsUnlocked ((Hero.Id) i))
 			{
 				transformHeroList [i].GetComponent<Button> ().onClick.AddListener (OnClickHero);

@@ -9,6 +9,7 @@ public class WindowTween : MonoBehaviour {
 		cg.interactable = true;
 
 		if (direct) {
+			Tween.Stop(gameObject);
 			cg.alpha = 1.0f;
 			cg.interactable = true;
 			cg.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -34,7 +35,7 @@ public class WindowTween : MonoBehaviour {
 
 		if (direct) {
 			cg.alpha = 0.0f;
-			gameObject.SetActive(false);
+			Deactivate();
 		}
 		else {
 			Tween.Stop(gameObject);

@@ -270,6 +270,14 @@ public class BattleTests
 		host.Click(Summary + "Button Ok");
 		Until(host, () => Shown("Canvas/Map"));
 		Assert.False(Stage.IsCleared(1));
+		// Five minutes after the ad, spent in the menu, a loss offers it again.
+		host.Wait(300);
+		host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
+		host.Wait(2);
+		Through(host, 2);
+		Set("life", 1);
+		Until(host, () => Shown("Canvas/Window Second Chance(Clone)") || Shown(Summary + "Button Ok"));
+		Assert.True(Shown("Canvas/Window Second Chance(Clone)"));
 	}
 
 	[Fact]
@@ -434,12 +442,17 @@ public class BattleTests
 		Until(host, () => Enemies().Any(e => e.targetable));
 		Enemy enemy = Enemies()[0];
 		Tap(host, enemy);
-		Until(host, () => enemy == null);
+		List<string> titles = new List<string>();
+		Action seen = () => titles.AddRange(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "Text Title" && t.transform.parent.name == "Window Achievement Unlock(Clone)").Select(t => t.text).Except(titles).ToArray());
+		Until(host, () => enemy == null, seen, 0.05f);
 		host.Click(Hud + "Bottom/Ability Display/Button Bomb");
+		seen();
 		host.Tap(0, -2);
 		Assert.True(Achievement.IsUnlocked(5) && Achievement.IsUnlocked(18) && Achievement.IsUnlocked(11));
-		string[] titles = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "Text Title" && t.transform.parent.name == "Window Achievement Unlock(Clone)").Select(t => t.text).ToArray();
+		// Each shown in turn, the newest over the one before; four seconds after the last, none is left.
 		Assert.Equal(new[] { 5, 18, 11 }.Select(Achievement.GetTitle), titles);
+		host.Wait(4.5f);
+		Assert.False(Shown("Canvas/Window Achievement Unlock(Clone)"));
 	}
 
 	// Each stage's music: gameplay 1 below stage 15, gameplay 2 below 30, the final stage's, survival's; faded in.
@@ -452,6 +465,32 @@ public class BattleTests
 			Assert.Equal(music, Music().clip.name);
 			Assert.True(Music().isPlaying && Music().volume == 1);
 		}
+		// A track played during a fade-out, with no fade-in, is heard in full and goes on.
+		Audio.FadeBgm(Bgm.FadeType.Out);
+		EngineHost.Advance(0.5f);
+		Audio.PlayBgm("bgm boss", true);
+		EngineHost.Advance(1);
+		Assert.True(Music().isPlaying && Music().volume == 1);
+	}
+
+	// A shot that hits leaves the rest of the tick running: a rocket in flight moves on in it.
+	[Fact]
+	public void AHitLeavesTheRocketsFlying()
+	{
+		GameHost host = Engage(1, Heroes);
+		Through(host, 2);
+		Rocket rocket = null;
+		Bullet bullet = null;
+		Until(host, () => (rocket = UnityEngine.Object.FindObjectsOfType<Rocket>().FirstOrDefault()) != null && (bullet = UnityEngine.Object.FindObjectsOfType<Bullet>().FirstOrDefault()) != null && Enemies().Any(e => e.targetable), step: 1 / 60f);
+		bullet.transform.position = Enemies().First(e => e.targetable).hitPoint;
+		Vector3 before;
+		do
+		{
+			before = rocket.transform.position;
+			host.Wait(1 / 60f);
+		}
+		while (bullet != null);
+		Assert.NotEqual(before, rocket.transform.position);
 	}
 
 	// A shot deals the Gunner's damage (8 to 12: two shots for a 15 hp zombie); a critical doubles it (one shot).

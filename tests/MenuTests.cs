@@ -99,6 +99,10 @@ public class MenuTests
 		host.Wait(1);
 		Assert.Contains("\"Sniper\"", host.Look("Canvas/Window New Hero"));
 		Assert.Contains("\"01 / 24\"", host.Look("Canvas/Top Menu/Achievement Display"));
+		// A second unlock while the first's pop-up is shown: four seconds on, neither is left.
+		Achievement.Submit(23, Achievement.Type.Unlock, 1);
+		host.Wait(4.5f);
+		Assert.DoesNotContain("Window Achievement Unlock", host.Look("Canvas"));
 		host.Click("Canvas/Window New Hero/Button Close");
 		Assert.True(Active("Canvas/Navigation/Button Achievements/Notification"));
 		host = Play.Start(prefs);

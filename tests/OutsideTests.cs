@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Heyzap;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -14,9 +15,14 @@ public class OutsideTests
 	}
 
 	// Clicks a button that shows a rewarded ad: nothing yet and the sound paused; a few frames later the reward and the sound back.
+	// First the player closes the ad before its end: no reward, and the sound back.
 	static void WatchAd(GameHost host, string path, Func<bool> granted)
 	{
 		Assert.True(Music());
+		HZIncentivizedAd.TestClosesNextAdEarly = true;
+		host.Click(path);
+		host.Wait(0.1f);
+		Assert.True(Music() && !granted());
 		host.Click(path);
 		Assert.False(Music() || granted());
 		host.Wait(0.1f);
@@ -140,12 +146,19 @@ public class OutsideTests
 			StartTests.Until(host, () => GameObject.Find("Top Menu") != null);
 			host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
 			StartTests.Until(host, Summary);
+			Assert.Single(log.ToString().Split('\n'), l => l.Contains("[Heyzap] interstitial ad shown"));
+			// Five minutes later, spent in the menu, the next stage won shows one again.
+			host.Click("Canvas/Window Summary(Clone)/Button Ok");
+			StartTests.Until(host, () => GameObject.Find("Top Menu") != null);
+			host.Wait(300);
+			host.Click("Canvas/Map/Path/Stage 1/Badge", "Canvas/Window Stage Info/Button Engage");
+			StartTests.Until(host, Summary);
 		}
 		finally
 		{
 			Console.SetError(error);
 		}
-		Assert.Single(log.ToString().Split('\n'), l => l.Contains("[Heyzap] interstitial ad shown"));
+		Assert.Equal(2, log.ToString().Split('\n').Count(l => l.Contains("[Heyzap] interstitial ad shown")));
 		foreach (string line in new[] { "launch api_key=YOUR_OMNIATA_API_KEY uid=" + PlayerPrefsX.GetString("uid") + " org=telnotix log_level=Debug", "track char_upgrade char=gunner status=damage level=1",
 			"track upgrade_tree branch=1 level=1", "track current_status stage_cleared=1 gold=100 gem=" + Data.GetGem() })
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -60,6 +61,18 @@ public class StartTests
 		host = Play.Start(prefs);
 		Assert.Equal(uid, PlayerPrefsX.GetString("uid"));
 		Assert.Contains("\"205\"", host.Look("Canvas/Top Menu"));
+		// A device that writes decimals with a comma reads the data's decimals the same.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Play.Start(prefs);
+			Assert.Equal((0.5f, 1.5f), (HeroStatus.GetStatusValue(Hero.Id.Gunner, HeroStatus.Status.FiringSpeed), UpgradeTree.GetValue(UpgradeTree.Branch.Gold, 1)));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

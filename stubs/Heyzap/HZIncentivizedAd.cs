@@ -1,4 +1,4 @@
-// Stand-in for Heyzap's HZIncentivizedAd: available once fetched; Show writes it to the log and answers "show", "incentivized_result_complete", then "hide" on later frames.
+// Stand-in for Heyzap's HZIncentivizedAd: available once fetched; Show writes it to the log and answers "show", "incentivized_result_complete" (or "incentivized_result_incomplete" after a test's own TestClosesNextAdEarly), then "hide" on later frames.
 namespace Heyzap
 {
 	public class HZIncentivizedAd
@@ -9,6 +9,9 @@ namespace Heyzap
 
 		private static AdDisplayListener listener;
 		private static bool available;
+
+		// Only a test's own call sets it: the next ad is closed by the player before its end.
+		public static bool TestClosesNextAdEarly;
 
 		public static void Fetch()
 		{
@@ -28,7 +31,9 @@ namespace Heyzap
 			}
 			available = false;
 			UnityEngine.Debug.Log("[Heyzap] incentivized ad shown");
-			HeyzapAds.Answer(() => Notify("show"), () => Notify("incentivized_result_complete"), () => Notify("hide"));
+			string result = TestClosesNextAdEarly ? "incentivized_result_incomplete" : "incentivized_result_complete";
+			TestClosesNextAdEarly = false;
+			HeyzapAds.Answer(() => Notify("show"), () => Notify(result), () => Notify("hide"));
 		}
 
 		public static void SetDisplayListener(AdDisplayListener displayListener)
