@@ -36,29 +36,29 @@ public class EnemyStatus
 		descriptionList = new string[21];
 		abilityList = new string[21];
 		infoList = new string[21];
-		statusValuesList = new float[21, 4];
+		statusValuesList = new float[21, TotalStatus];
 		sizeList = new Vector2[21];
-		TextAsset textAsset = (TextAsset)Resources.Load("XML/Enemy");
-		XDocument xDocument = XDocument.Parse(textAsset.text);
-		System.Collections.Generic.IEnumerable<XElement> enumerable = xDocument.Root.Elements("enemy");
+		TextAsset xmlAsset = (TextAsset)Resources.Load("XML/Enemy");
+		XDocument xmlDocument = XDocument.Parse(xmlAsset.text);
+		System.Collections.Generic.IEnumerable<XElement> xmlEnemyList = xmlDocument.Root.Elements("enemy");
 		for (int i = 0; i < 21; i++)
 		{
-			XElement xElement = enumerable.ElementAt(i);
-			nameList[i] = xElement.Element("name").Value.Trim();
-			descriptionList[i] = xElement.Element("description").Value.Trim();
-			abilityList[i] = xElement.Element("ability").Value.Trim();
-			System.Collections.Generic.IEnumerable<XElement> enumerable2 = xElement.Element("infolist").Elements("info");
-			for (int j = 0; j < enumerable2.Count(); j++)
+			XElement xmlEnemy = xmlEnemyList.ElementAt(i);
+			nameList[i] = xmlEnemy.Element("name").Value.Trim();
+			descriptionList[i] = xmlEnemy.Element("description").Value.Trim();
+			abilityList[i] = xmlEnemy.Element("ability").Value.Trim();
+			System.Collections.Generic.IEnumerable<XElement> xmlInfoList = xmlEnemy.Element("infolist").Elements("info");
+			for (int j = 0; j < xmlInfoList.Count(); j++)
 			{
-				infoList[i] = string.Concat(infoList[i], "- ", enumerable2.ElementAt(j).Value.Trim(), "\n");
+				infoList[i] = string.Concat(infoList[i], "- ", xmlInfoList.ElementAt(j).Value.Trim(), "\n");
 			}
-			System.Collections.Generic.IEnumerable<XElement> enumerable3 = xElement.Element("statuslist").Elements("status");
-			for (int k = 0; k < 4; k++)
+			System.Collections.Generic.IEnumerable<XElement> xmlStatusList = xmlEnemy.Element("statuslist").Elements("status");
+			for (int k = 0; k < TotalStatus; k++)
 			{
-				statusValuesList[i, k] = float.Parse(enumerable3.ElementAt(k).Value, CultureInfo.InvariantCulture);
+				statusValuesList[i, k] = float.Parse(xmlStatusList.ElementAt(k).Value, CultureInfo.InvariantCulture);
 			}
-			float x = float.Parse(xElement.Element("width").Value, CultureInfo.InvariantCulture);
-			float y = float.Parse(xElement.Element("height").Value, CultureInfo.InvariantCulture);
+			float x = float.Parse(xmlEnemy.Element("width").Value, CultureInfo.InvariantCulture);
+			float y = float.Parse(xmlEnemy.Element("height").Value, CultureInfo.InvariantCulture);
 			sizeList[i] = new Vector2(x, y);
 		}
 	}
