@@ -362,7 +362,7 @@ public class GameOps : MonoBehaviour {
 		if (_alternativeId != null) { request.AddField("alternative_id", _alternativeId); }
 		
 		
-		WWW w = new WWW(apiURLPrefix+"v1/config/", request );
+		WWW w = new WWW(apiURLPrefix+apiConfigLocation, request );
 		yield return w;
 
 		if (w.error == null)
@@ -528,7 +528,7 @@ public class GameOps : MonoBehaviour {
 		
 		
 		
-		WWW w = new WWW(apiURLPrefix+"v1/game_data/", request);
+		WWW w = new WWW(apiURLPrefix+apiTokensLocation, request);
 		yield return w;
 		
 		if (w.error == null)
@@ -573,7 +573,7 @@ public class GameOps : MonoBehaviour {
 		}
 		
 		log ("Fetching game state for key: " + key);
-		WWW w = new WWW(apiURLPrefix+"v1/game_data/"+key+"?domain="+_domain);
+		WWW w = new WWW(apiURLPrefix+apiTokensLocation+key+"?domain="+_domain);
 		
 		yield return w;
 		if (w.error == null) {
@@ -731,7 +731,7 @@ public class GameOps : MonoBehaviour {
 		int levelsCount = _levelsNumbers.Count;
 		double wonPercent = 0.0;
 		if (levelsCount > 0) {
-			wonPercent = (double)_levelsWon / (double)levelsCount * 100;
+			wonPercent = (double)_levelsWon / levelsCount * 100;
 		}
 		string levelsNumbers = string.Empty;
 		foreach (int num in _levelsNumbers.Distinct().ToArray()){
@@ -906,7 +906,7 @@ public class GameOps : MonoBehaviour {
 		request.AddField("data", events.ToString());
 		
 
-		WWW w = new WWW(apiURLPrefix+"v2/events/", request);
+		WWW w = new WWW(apiURLPrefix+apiEventsLocation, request);
 
 		yield return w;
 
@@ -1001,7 +1001,7 @@ public class GameOps : MonoBehaviour {
 	}
 	
 	void updateTotalElapsedTime(int sessionDuration) {
-		PlayerPrefs.SetInt ("GameOps-ElapsedPlayTime", _elapsedGameTimeAtInit + (int)sessionDuration);
+		PlayerPrefs.SetInt ("GameOps-ElapsedPlayTime", _elapsedGameTimeAtInit + sessionDuration);
 	}
 	
 	
@@ -1035,7 +1035,7 @@ public class GameOps : MonoBehaviour {
 		request.AddField("domain", _domain);
 		request.AddField("user_id", _userId);
 		request.AddField("email", email);
-		WWW w = new WWW(apiURLPrefix+"v1/user_email_set/", request);
+		WWW w = new WWW(apiURLPrefix+apiSetUserEmailLocation, request);
 		yield return w;
 		if (w.error == null) {
 			JSONObject res = JSONObject.Parse(w.text);
@@ -1229,7 +1229,7 @@ public class GameOps : MonoBehaviour {
 		request.AddField("user_id", user_id);
 		request.AddField("board_type", board_type);
 				
-		WWW w = new WWW(apiURLPrefix+"v1/scores/set", request);
+		WWW w = new WWW(apiURLPrefix+apiScoresLocation+"set", request);
 		yield return w;
 		
 		if (w.error == null) {
@@ -1253,7 +1253,7 @@ public class GameOps : MonoBehaviour {
 			request.AddField("user_ids", String.Join(",",user_ids.ToArray()));
 		}
 		
-		WWW w = new WWW(apiURLPrefix+"v1/scores/get", request);
+		WWW w = new WWW(apiURLPrefix+apiScoresLocation+"get", request);
 		yield return w;
 		
 		if (w.error == null) {
