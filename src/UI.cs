@@ -74,13 +74,13 @@ public class UI : MonoBehaviour {
 		textGold = topMenu.Find("Gold Display/Container/Text").GetComponent<Text>();
 		textGem = topMenu.Find("Gem Display/Container/Text").GetComponent<Text>();
 		textAchievementCount = topMenu.Find("Achievement Display/Container/Text").GetComponent<Text>();
-		textCooldownList = new Text[3];
-		for (int i=1; i<3; i++) {
+		textCooldownList = new Text[Hero.TotalHeroes];
+		for (int i=1; i<Hero.TotalHeroes; i++) {
 			Hero.Id heroId = (Hero.Id)i;
 			textCooldownList[i] = teamStatus.Find(heroId+"/Text Time").GetComponent<Text>();
 		}
-		transformStageList = new Transform[32];
-		for (int i=1; i<=31; i++) {
+		transformStageList = new Transform[Stage.TotalStages+1];
+		for (int i=1; i<=Stage.TotalStages; i++) {
 			transformStageList[i] = canvas.Find("Map/Path/Stage "+i);
 			Transform transformBadge = transformStageList[i].FindChild("Badge");
 			transformBadge.GetComponent<Button>().onClick.AddListener(OnClickStage);
@@ -131,7 +131,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void DisplayAchievementCount (int value) {
-		textAchievementCount.text = GlobalServices.ShowDigit(value, 2)+" / "+24;
+		textAchievementCount.text = GlobalServices.ShowDigit(value, 2)+" / "+Achievement.TotalAchievements;
 	}
 
 	void OnUnlockAchievement (int id) {
@@ -164,10 +164,10 @@ public class UI : MonoBehaviour {
 			displayX = rightBoundary;
 		}
 		transformMap.position = new Vector3(displayX, 0);
-		for (int i=1; i<=31; i++) {
+		for (int i=1; i<=Stage.TotalStages; i++) {
 			Transform transformBadge = transformStageList[i].FindChild("Badge");
 			Text textStageNumber = null;
-			bool hasText = i<30;
+			bool hasText = i<Stage.FinalStage;
 			if (hasText) {
 				textStageNumber = transformStageList[i].FindChild("Text").GetComponent<Text>();
 				textStageNumber.text = ""+i;
@@ -203,9 +203,9 @@ public class UI : MonoBehaviour {
 					textStageNumber.GetComponent<Outline>().effectColor = new Color(0.14f, 0.14f, 0.14f);
 				}
 			}
-			if (i<30) {
+			if (i<Stage.FinalStage) {
 				Transform transformGemDisplay = transformStageList[i].FindChild("Gem Display");
-				for (int j=1; j<=3; j++) {
+				for (int j=1; j<=Stage.MaxGem; j++) {
 					transformGemDisplay.FindChild("Gem "+j).gameObject.SetActive(j<=Stage.GetGemAcquired(i));
 				}
 			}
@@ -217,7 +217,7 @@ public class UI : MonoBehaviour {
 //----------------------------------------------------------------------
 
 	void DisplayTeamStatus () {
-		for (int i=1; i<3; i++) {
+		for (int i=1; i<Hero.TotalHeroes; i++) {
 			Hero.Id heroId = (Hero.Id)i;
 			Transform transformHero = teamStatus.FindChild(""+heroId);
 			transformHero.FindChild("Disabled").gameObject.SetActive(!HeroStatus.IsUnlocked(heroId) || !HeroStatus.IsCooldownReady(heroId));
@@ -229,7 +229,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void UpdateTeamCooldown () {
-		for (int i=1; i<3; i++) {
+		for (int i=1; i<Hero.TotalHeroes; i++) {
 			Hero.Id heroId = (Hero.Id)i;
 			if (textCooldownList[i].gameObject.activeSelf) {
 				if (!HeroStatus.IsCooldownReady(heroId)) {
@@ -294,7 +294,7 @@ public class UI : MonoBehaviour {
 //----------------------------------------------------------------------
 
 	void CheckHeroUnlocking () {
-		for (int i=1; i<3; i++) {
+		for (int i=1; i<Hero.TotalHeroes; i++) {
 			Hero.Id heroId = (Hero.Id)i;
 			if (!HeroStatus.IsUnlocked(heroId) && Stage.IsUnlocked(HeroStatus.GetUnlockingStage(heroId))) {
 				unlockedHero = heroId;
@@ -314,7 +314,7 @@ public class UI : MonoBehaviour {
 	}
 
 	void CheckGameCompletion () {
-		if (windowId == WindowId.None && !Data.completionIntroduced && Stage.GetUnlockedCount() == 31) {
+		if (windowId == WindowId.None && !Data.completionIntroduced && Stage.GetUnlockedCount() == Stage.TotalStages) {
 			OpenWindow(WindowId.Completion);
 			Data.completionIntroduced = true;
 			Data.Save();
@@ -340,10 +340,10 @@ public class UI : MonoBehaviour {
 	}
 
 	bool CheckTeamNotification () {
-		for (int i=0; i<3; i++) {
+		for (int i=0; i<Hero.TotalHeroes; i++) {
 			Hero.Id heroId = (Hero.Id)i;
 			if (HeroStatus.IsUnlocked(heroId)) {
-				for (int j=0; j<5; j++) {
+				for (int j=0; j<HeroStatus.TotalStatus; j++) {
 					HeroStatus.Status status = (HeroStatus.Status)j;
 					if (!HeroStatus.IsMaxLevel(heroId, status) && HeroStatus.GetStatusCost(heroId, status)<=Data.GetGold()) {
 						return true;
@@ -435,14 +435,14 @@ public class UI : MonoBehaviour {
 
 	void CheckTutorial () {
 		if (!Data.tutorialTeamIntroduced) {
-			for (int i=1; i<=31; i++) {
+			for (int i=1; i<=Stage.TotalStages; i++) {
 				transformStageList[i].FindChild("Badge").GetComponent<Button>().enabled = false;
 			}
 			tutorialTeam.gameObject.SetActive(true);
 			tutorialTeam.GetComponent<TutorialTween>().Show();
 			buttonUpgrades.enabled = buttonShop.enabled = buttonJournal.enabled = buttonAchievements.enabled = buttonSettings.enabled = buttonAddGold.enabled = false;
 		} else if (!Data.tutorialUpgradeIntroduced) {
-			for (int i=1; i<=31; i++) {
+			for (int i=1; i<=Stage.TotalStages; i++) {
 				transformStageList[i].FindChild("Badge").GetComponent<Button>().enabled = false;
 			}
 			tutorialUpgrades.gameObject.SetActive(true);
@@ -453,7 +453,7 @@ public class UI : MonoBehaviour {
 
 	void CheckTutorialCompletion () {
 		if (Data.tutorialTeamIntroduced) {
-			for (int i=1; i<=31; i++) {
+			for (int i=1; i<=Stage.TotalStages; i++) {
 				transformStageList[i].FindChild("Badge").GetComponent<Button>().enabled = true;
 			}
 			if (tutorialTeam != null) {
@@ -462,7 +462,7 @@ public class UI : MonoBehaviour {
 			buttonUpgrades.enabled = buttonShop.enabled = buttonJournal.enabled = buttonAchievements.enabled = buttonSettings.enabled = buttonAddGold.enabled = true;
 		}
 		if (Data.tutorialUpgradeIntroduced) {
-			for (int i=1; i<=31; i++) {
+			for (int i=1; i<=Stage.TotalStages; i++) {
 				transformStageList[i].FindChild("Badge").GetComponent<Button>().enabled = true;
 			}
 			if (tutorialUpgrades != null) {

@@ -30,7 +30,7 @@ public class Victory : MonoBehaviour {
 		if (!noGem) {
 			lwfBadge.ClearEventHandler("trigger");
 
-			for (int i = 1; i <= 3; i ++) {
+			for (int i = 1; i <= Stage.MaxGem; i ++) {
 				transform.FindChild("Gem "+i).gameObject.SetActive(true);
 			}
 
@@ -56,7 +56,7 @@ public class Victory : MonoBehaviour {
 		if (++ gem < totalGem) {
 			Invoke("ShowGem", 0.7f);
 		}else {
-			if (gem == 3) {
+			if (gem == Stage.MaxGem) {
 				transform.FindChild("Shine").gameObject.SetActive(true);
 			}
 			Finish();
@@ -72,7 +72,7 @@ public class Victory : MonoBehaviour {
 
 		transform.FindChild("Shine").gameObject.SetActive(false);
 
-		for (int i = 1; i <= 3; i ++) {
+		for (int i = 1; i <= Stage.MaxGem; i ++) {
 			transform.FindChild("Gem "+i).gameObject.SetActive(false);
 		}
 	}

@@ -15,9 +15,9 @@ public class WindowAchievements : MonoBehaviour {
 	void Awake () {
 		totalPage = 3;
 
-		transformAchievementList = new Transform[8];
+		transformAchievementList = new Transform[countPerPage];
 		Transform parent = transform.FindChild("Achievements Display");
-		for (int i = 0; i < 8; i ++) {
+		for (int i = 0; i < countPerPage; i ++) {
 			transformAchievementList[i] = parent.FindChild("Achievement "+i);
 		}
 
@@ -47,15 +47,15 @@ public class WindowAchievements : MonoBehaviour {
 	void ShowAchievements () {
 		textPage.text = page + " / " + totalPage;
 
-		for (int i = 0; i < 8; i ++) {
+		for (int i = 0; i < countPerPage; i ++) {
 			Transform panelAchievement;
 
-			int id = (page - 1) * 8 + i;
+			int id = (page - 1) * countPerPage + i;
 
 			transformAchievementList[i].FindChild("Unlocked").gameObject.SetActive(false);
 			transformAchievementList[i].FindChild("Locked").gameObject.SetActive(false);
 
-			if (id < 24) {
+			if (id < Achievement.TotalAchievements) {
 				if (Achievement.IsUnlocked(id)) {
 					panelAchievement = transformAchievementList[i].FindChild("Unlocked");
 				}else {

@@ -22,8 +22,8 @@ public class WindowShop : MonoBehaviour {
 
 	void Awake () {
 		Transform itemsContent = transform.FindChild("Items Display");
-		transformItemList = new Transform[4];
-		for (int i = 0; i < 4; i ++) {
+		transformItemList = new Transform[Item.TotalItems];
+		for (int i = 0; i < Item.TotalItems; i ++) {
 			transformItemList[i] = itemsContent.FindChild("Item "+i);
 
 			Item.Id id = (Item.Id)i;
@@ -37,8 +37,8 @@ public class WindowShop : MonoBehaviour {
 		textFreeItemCooldown = transformItemList[0].Find("Cooldown Display/Text").GetComponent<Text>();
 
 		Transform goldPacks = transform.FindChild("Gold Packs Display");
-		transformGoldList = new Transform[4];
-		for (int i = 0; i < 4; i ++) {
+		transformGoldList = new Transform[GoldPack.TotalPacks];
+		for (int i = 0; i < GoldPack.TotalPacks; i ++) {
 			transformGoldList[i] = goldPacks.FindChild("Gold Pack "+i);
 
 			GoldPack.Id id = (GoldPack.Id)i;
@@ -53,7 +53,7 @@ public class WindowShop : MonoBehaviour {
 	}
 
 	void OnEnable () {
-		for (int i = 0; i < 4; i ++) {
+		for (int i = 0; i < Item.TotalItems; i ++) {
 			Item.Id id = (Item.Id)i;
 			if (id != Item.Id.Random) {
 				transformItemList[i].FindChild("Button Buy").GetComponent<Button>().onClick.AddListener(OnClickBuyItem);
@@ -61,7 +61,7 @@ public class WindowShop : MonoBehaviour {
 				transformItemList[i].FindChild("Button Claim").GetComponent<Button>().onClick.AddListener(OnClickClaimFreeItem);
 			}
 		}
-		for (int i = 0; i < 4; i ++) {
+		for (int i = 0; i < GoldPack.TotalPacks; i ++) {
 			GoldPack.Id id = (GoldPack.Id)i;
 			if (id != GoldPack.Id.Free) {
 				transformGoldList[i].FindChild("Button Buy").GetComponent<Button>().onClick.AddListener(OnClickBuyGold);
@@ -78,7 +78,7 @@ public class WindowShop : MonoBehaviour {
 	}
 
 	void OnDisable () {
-		for (int i = 0; i < 4; i ++) {
+		for (int i = 0; i < Item.TotalItems; i ++) {
 			Item.Id id = (Item.Id)i;
 			if (id != Item.Id.Random) {
 				transformItemList[i].FindChild("Button Buy").GetComponent<Button>().onClick.RemoveListener(OnClickBuyItem);
@@ -86,7 +86,7 @@ public class WindowShop : MonoBehaviour {
 				transformItemList[i].FindChild("Button Claim").GetComponent<Button>().onClick.RemoveListener(OnClickClaimFreeItem);
 			}
 		}
-		for (int i = 0; i < 4; i ++) {
+		for (int i = 0; i < GoldPack.TotalPacks; i ++) {
 			GoldPack.Id id = (GoldPack.Id)i;
 			if (id != GoldPack.Id.Free) {
 				transformGoldList[i].FindChild("Button Buy").GetComponent<Button>().onClick.RemoveListener(OnClickBuyGold);
@@ -111,7 +111,7 @@ public class WindowShop : MonoBehaviour {
 			transformItemList[0].FindChild("Cooldown Display").gameObject.SetActive(true);
 		}
 
-		for (int i = 1; i < 4; i ++) {
+		for (int i = 1; i < Item.TotalItems; i ++) {
 			Item.Id id = (Item.Id)i;
 
 			// Stock

@@ -21,9 +21,9 @@ public class WindowStageInfo : MonoBehaviour
 	private void Awake ()
 	{
 		teamStatus = transform.FindChild ("Team Status");
-		transformCooldownList = new Transform[3];
+		transformCooldownList = new Transform[Hero.TotalHeroes];
 
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Hero.TotalHeroes; ++i)
 		{
 			Hero.Id heroId = (Hero.Id) i;
 			Transform item = teamStatus.FindChild ("Hero " + i);
@@ -71,7 +71,7 @@ public class WindowStageInfo : MonoBehaviour
 				details.FindChild ("Gems").gameObject.SetActive (true);
 				details.FindChild ("Text Boss").gameObject.SetActive (false);
 				int numGemsAcquired = Stage.GetGemAcquired (selectedStage);
-				for (int i = 1; i <= 3; ++i)
+				for (int i = 1; i <= Stage.MaxGem; ++i)
 				{
 					details.Find ("Gems/Gem " + i).GetComponent<MultiImage> ().index = (i > numGemsAcquired) ? 0 : 1;
 				}
@@ -97,7 +97,7 @@ public class WindowStageInfo : MonoBehaviour
 		}
 
 		// Team Status.
-		for (int i = 1; i < 3; ++i)
+		for (int i = 1; i < Hero.TotalHeroes; ++i)
 		{
 			Transform item = teamStatus.FindChild ("Hero " + i);
 			item.FindChild ("Button Assign").GetComponent<Button> ().onClick.AddListener (OnClickAssign);
@@ -114,7 +114,7 @@ public class WindowStageInfo : MonoBehaviour
 
 	private void OnDisable ()
 	{
-		for (int i = 1; i < 3; ++i)
+		for (int i = 1; i < Hero.TotalHeroes; ++i)
 		{
 			Transform item = teamStatus.FindChild ("Hero " + i);
 			item.FindChild ("Button Assign").GetComponent<Button> ().onClick.RemoveListener (OnClickAssign);
@@ -134,7 +134,7 @@ public class WindowStageInfo : MonoBehaviour
 	{
 		adsReady = Heyzap.HZIncentivizedAd.IsAvailable ();
 
-		for (int i = 1; i < 3; ++i)
+		for (int i = 1; i < Hero.TotalHeroes; ++i)
 		{
 			Hero.Id heroId = (Hero.Id) i;
 			Transform item = teamStatus.FindChild ("Hero " + i);
@@ -189,7 +189,7 @@ public class WindowStageInfo : MonoBehaviour
 
 	private void UpdateTeamCooldown ()
 	{
-		for (int i = 1; i < 3; ++i)
+		for (int i = 1; i < Hero.TotalHeroes; ++i)
 		{
 			Hero.Id heroId = (Hero.Id) i;
 
@@ -357,7 +357,7 @@ public class WindowStageInfo : MonoBehaviour
 	// Transition.
 	private void AddTransition (System.Action callback)
 	{
-		GameObject transition = (GameObject)Instantiate (transitionPrefab);
+		GameObject transition = Instantiate (transitionPrefab);
 		transition.GetComponent<Transition> ().onTrigger += callback;
 
 		Audio.PlaySfx ("sfx transition", true);

@@ -17,18 +17,18 @@ public class WindowTeam : MonoBehaviour
 
 	private void Awake ()
 	{
-		transformHeroList = new Transform[3];
+		transformHeroList = new Transform[Hero.TotalHeroes];
 
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Hero.TotalHeroes; ++i)
 		{
 			Hero.Id heroId = (Hero.Id) i;
 			transformHeroList [i] = transform.FindChild ("Hero Selection").FindChild ("Hero " + i);
 			transformHeroList [i].FindChild ("Locked").gameObject.SetActive (!HeroStatus.IsUnlocked (heroId));
 		}
 
-		transformUpgradeList = new Transform[5];
+		transformUpgradeList = new Transform[HeroStatus.TotalStatus];
 
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 		{
 			transformUpgradeList [i] = transform.Find ("Upgrades Display/Status/Status Upgrade " + i + "/Icon");
 		}
@@ -36,7 +36,7 @@ public class WindowTeam : MonoBehaviour
 
 	private void OnEnable ()
 	{
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Hero.TotalHeroes; ++i)
 		{
 			transformHeroList [i].FindChild ("Locked").gameObject.SetActive (!HeroStatus.IsUnlocked ((Hero.Id) i));
 
@@ -46,7 +46,7 @@ public class WindowTeam : MonoBehaviour
 			}
 		}
 		
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 		{
 			transformUpgradeList[i].GetComponent<Button>().onClick.AddListener (OnClickStatus);
 		}
@@ -60,12 +60,12 @@ public class WindowTeam : MonoBehaviour
 
 	private void OnDisable ()
 	{
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Hero.TotalHeroes; ++i)
 		{
 			transformHeroList [i].GetComponent<Button> ().onClick.RemoveListener (OnClickHero);
 		}
 		
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 		{
 			transformUpgradeList[i].GetComponent<Button>().onClick.RemoveListener (OnClickStatus);
 		}
@@ -82,7 +82,7 @@ public class WindowTeam : MonoBehaviour
 	{
 		selectedHeroId = heroId;
 
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Hero.TotalHeroes; ++i)
 		{
 			transformHeroList[i].FindChild ("Selection").gameObject.SetActive (i == (int) selectedHeroId);
 		}
@@ -117,13 +117,13 @@ public class WindowTeam : MonoBehaviour
 		statusDisplay.Find ("Status/Skill/Text").GetComponent<Text> ().text = skill;
 
 		Transform upgradesDisplay = transform.FindChild ("Upgrades Display");
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 		{
 			HeroStatus.Status statusId = (HeroStatus.Status) i;
 			Transform status = upgradesDisplay.Find ("Status/Status Upgrade " + i);
 
-			status.FindChild ("Icon").GetComponent<MultiImage> ().index = (int)selectedHeroId * 5 + i;
-			for (int j = 1; j <= 10; ++j)
+			status.FindChild ("Icon").GetComponent<MultiImage> ().index = (int)selectedHeroId * HeroStatus.TotalStatus + i;
+			for (int j = 1; j <= HeroStatus.MaxLevel; ++j)
 			{
 				status.Find ("Bars/Bar " + j).GetComponent<MultiImage> ().index = (HeroStatus.GetLevel(selectedHeroId, statusId) < j)? 0 : 1;
 			}
@@ -138,7 +138,7 @@ public class WindowTeam : MonoBehaviour
 	{
 		selectedStatusId = statusId;
 
-		for (int i = 0; i < 5; ++i)
+		for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 		{
 			transformUpgradeList[i].FindChild ("Selection").gameObject.SetActive (i == (int) selectedStatusId);
 		}
@@ -150,26 +150,26 @@ public class WindowTeam : MonoBehaviour
 	{
 		Transform upgradeDetails = transform.Find ("Upgrades Display/Details");
 
-		upgradeDetails.FindChild ("Icon").GetComponent<MultiImage> ().index = (int)selectedHeroId * 5 + (int)selectedStatusId;
+		upgradeDetails.FindChild ("Icon").GetComponent<MultiImage> ().index = (int)selectedHeroId * HeroStatus.TotalStatus + (int)selectedStatusId;
 		upgradeDetails.FindChild ("Text Title").GetComponent<Text> ().text = HeroStatus.GetStatusTitle (selectedHeroId, selectedStatusId);
 		upgradeDetails.FindChild ("Text Description").GetComponent<Text> ().text = HeroStatus.GetStatusDescription (selectedHeroId, selectedStatusId);
 
-		Transform mCostDisplay = upgradeDetails.FindChild ("Cost Display");
-		Transform mUpgradeButton = upgradeDetails.FindChild ("Button Upgrade");
+		Transform costDisplay = upgradeDetails.FindChild ("Cost Display");
+		Transform upgradeButton = upgradeDetails.FindChild ("Button Upgrade");
 
 		if (!HeroStatus.IsMaxLevel (selectedHeroId, selectedStatusId))
 		{
-			mCostDisplay.gameObject.SetActive (true);
-			mUpgradeButton.gameObject.SetActive (true);
+			costDisplay.gameObject.SetActive (true);
+			upgradeButton.gameObject.SetActive (true);
 
 			int cost = HeroStatus.GetStatusCost (selectedHeroId, selectedStatusId);
-			mCostDisplay.FindChild ("Text").GetComponent<Text> ().text = GlobalServices.ToCurrencyFormat (cost);
-			mUpgradeButton.GetComponent<Button> ().interactable = (cost > Data.GetGold ()) ? false : true;
+			costDisplay.FindChild ("Text").GetComponent<Text> ().text = GlobalServices.ToCurrencyFormat (cost);
+			upgradeButton.GetComponent<Button> ().interactable = (cost > Data.GetGold ()) ? false : true;
 		}
 		else
 		{
-			mCostDisplay.gameObject.SetActive (false);
-			mUpgradeButton.gameObject.SetActive (false);
+			costDisplay.gameObject.SetActive (false);
+			upgradeButton.gameObject.SetActive (false);
 		}
 	}
 
@@ -205,10 +205,10 @@ public class WindowTeam : MonoBehaviour
 		Audio.PlaySfx ("sfx upgrade hero", false);
 
 		// Achievement.
-		if ((int)selectedHeroId == 0) // Only for gunner.
+		if (selectedHeroId == Hero.Id.Gunner) // Only for gunner.
 		{
 			bool completed = true;
-			for (int i = 0; i < 5; ++i)
+			for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 			{
 				if (!HeroStatus.IsMaxLevel (selectedHeroId, (HeroStatus.Status) i))
 				{
@@ -240,12 +240,12 @@ public class WindowTeam : MonoBehaviour
 	{
 		if (!Data.tutorialTeamIntroduced)
 		{
-			for (int i = 0; i < 3; ++i)
+			for (int i = 0; i < Hero.TotalHeroes; ++i)
 			{
 				transformHeroList[i].GetComponent<Button> ().enabled = false;
 			}
 
-			for (int i = 0; i < 5; ++i)
+			for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 			{
 				transformUpgradeList[i].GetComponent<Button>().enabled = false;
 			}
@@ -260,12 +260,12 @@ public class WindowTeam : MonoBehaviour
 	{
 		if (!Data.tutorialTeamIntroduced)
 		{
-			for (int i = 0; i < 3; ++i)
+			for (int i = 0; i < Hero.TotalHeroes; ++i)
 			{
 				transformHeroList[i].GetComponent<Button> ().enabled = true;
 			}
 			
-			for (int i = 0; i < 5; ++i)
+			for (int i = 0; i < HeroStatus.TotalStatus; ++i)
 			{
 				transformUpgradeList[i].GetComponent<Button>().enabled = true;
 			}

@@ -13,10 +13,10 @@ public class WindowUpgrades : MonoBehaviour {
 
 	void Awake() {
 		Transform display = transform.FindChild("Upgrades Display");
-		transformLevelList = new Transform[6,5];
-		transformLineList = new Transform[6,5];
-		for (int i=0; i<6; i++) {
-			for (int j=1; j<=4; j++) {
+		transformLevelList = new Transform[UpgradeTree.TotalBranches,UpgradeTree.MaxLevel+1];
+		transformLineList = new Transform[UpgradeTree.TotalBranches,UpgradeTree.MaxLevel+1];
+		for (int i=0; i<UpgradeTree.TotalBranches; i++) {
+			for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 				transformLevelList[i,j] = display.Find("Upgrade Tree " + i + "/Container/Levels/Level " + j);
 				transformLineList[i,j] = display.Find("Upgrade Tree " + i + "/Container/Lines/Line " + j);
 			}
@@ -25,9 +25,9 @@ public class WindowUpgrades : MonoBehaviour {
 
 	void OnEnable() {
 		// set listeners
-		for (int i=0; i<6; i++) {
+		for (int i=0; i<UpgradeTree.TotalBranches; i++) {
 			UpgradeTree.Branch branch = (UpgradeTree.Branch) i;
-			for (int j=1; j<=4; j++) {
+			for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 				if (IsLocked(branch)) {
 					transformLineList[i,j].gameObject.SetActive(false);
 					transformLevelList[i,j].FindChild("Notification").gameObject.SetActive(false);
@@ -57,8 +57,8 @@ public class WindowUpgrades : MonoBehaviour {
 	}
 	void OnDisable() {
 		// remove listeners
-		for (int i=0; i<6; i++) {
-			for (int j=1; j<=4; j++) {
+		for (int i=0; i<UpgradeTree.TotalBranches; i++) {
+			for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 				transformLevelList[i,j].GetComponent<Button>().onClick.RemoveListener(OnClickLevel);
 			}
 		}
@@ -67,14 +67,14 @@ public class WindowUpgrades : MonoBehaviour {
 	}
 
 	void ShowUpgrades() {
-		for (int i=0; i<6; i++) {
+		for (int i=0; i<UpgradeTree.TotalBranches; i++) {
 			UpgradeTree.Branch branch = (UpgradeTree.Branch) i;
 			int level = UpgradeTree.GetLevel(branch);
-			int offset = 6 * 4; // offset color amount
+			int offset = UpgradeTree.TotalBranches * UpgradeTree.MaxLevel; // offset color amount
 
-			for (int j=1; j<=4; j++) {
+			for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 				if (!IsLocked(branch)) {
-					int index = i * 4 + (j-1);
+					int index = i * UpgradeTree.MaxLevel + (j-1);
 
 					if (level < j) {
 						transformLevelList[i,j].GetComponent<MultiImage>().index = index + offset;
@@ -98,8 +98,8 @@ public class WindowUpgrades : MonoBehaviour {
 	void SelectUpgrade(UpgradeTree.Branch branch, int level) {
 		selectedBranchId = branch;
 		selectedLevel = level;
-		for (int i=0; i<6; i++) {
-			for (int j=1; j<=4; j++) {
+		for (int i=0; i<UpgradeTree.TotalBranches; i++) {
+			for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 				transformLevelList[i,j].FindChild("Selection").gameObject.SetActive(i == (int)branch && j == level);
 			}
 		}
@@ -120,7 +120,7 @@ public class WindowUpgrades : MonoBehaviour {
 			transformIcon = details.FindChild("Icon Unlocked");
 		}
 		transformIcon.gameObject.SetActive(true);
-		transformIcon.GetComponent<MultiImage>().index = (int) selectedBranchId * 4 + (selectedLevel-1);
+		transformIcon.GetComponent<MultiImage>().index = (int) selectedBranchId * UpgradeTree.MaxLevel + (selectedLevel-1);
 
 		details.FindChild("Text Gem").GetComponent<Text>().text = GlobalServices.ShowDigit(Data.GetGem(), 2);
 		details.FindChild("Text Title").GetComponent<Text>().text = UpgradeTree.GetTitle(selectedBranchId, selectedLevel).ToUpper();
@@ -175,10 +175,10 @@ public class WindowUpgrades : MonoBehaviour {
 
 		// omniata tracking
 		const string OMNIATA_KEY_UPGRADE = "upgrade_tree";
-		var omniatakeyValue4 = new Dictionary<string, string>();
-		omniatakeyValue4.Add("branch", ((int)selectedBranchId+1).ToString());
-		omniatakeyValue4.Add("level", UpgradeTree.GetLevel(selectedBranchId).ToString());
-		OmniataSDK.Omniata.Instance.TrackOm(OMNIATA_KEY_UPGRADE, omniatakeyValue4);
+		var bundle = new Dictionary<string, string>();
+		bundle.Add("branch", ((int)selectedBranchId+1).ToString());
+		bundle.Add("level", UpgradeTree.GetLevel(selectedBranchId).ToString());
+		OmniataSDK.Omniata.Instance.TrackOm(OMNIATA_KEY_UPGRADE, bundle);
 
 		Data.Save();
 	}
@@ -194,8 +194,8 @@ public class WindowUpgrades : MonoBehaviour {
 	void CheckTutorial() {
 		if (!Data.tutorialUpgradeIntroduced) {
 			// disable level buttons, reset, close & settings
-			for (int i=0; i<6; i++) {
-				for (int j=1; j<=4; j++) {
+			for (int i=0; i<UpgradeTree.TotalBranches; i++) {
+				for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 					transformLevelList[i,j].GetComponent<Button>().enabled = false;
 				}
 			}
@@ -211,8 +211,8 @@ public class WindowUpgrades : MonoBehaviour {
 	void CheckTutorialCompletion() {
 		if (!Data.tutorialUpgradeIntroduced) {
 			// enable level buttons, reset, close & settings
-			for (int i=0; i<6; i++) {
-				for (int j=1; j<=4; j++) {
+			for (int i=0; i<UpgradeTree.TotalBranches; i++) {
+				for (int j=1; j<=UpgradeTree.MaxLevel; j++) {
 					transformLevelList[i,j].GetComponent<Button>().enabled = true;
 				}
 			}
