@@ -141,7 +141,7 @@ public class Game : MonoBehaviour
 		tutorialAbility.SetActive(false);
 		tutorialShoot = canvas.FindChild("Tutorial Shoot").gameObject;
 		tutorialShoot.SetActive(false);
-		heroList = new Hero[3];
+		heroList = new Hero[Hero.TotalHeroes];
 		gunner = Object.Instantiate(prefabs.gunner).GetComponent<Hero>();
 		gunner.Initialize();
 		heroList[(int)Hero.Id.Gunner] = gunner;
@@ -160,9 +160,9 @@ public class Game : MonoBehaviour
 			heroList[(int)Hero.Id.Rocketeer] = rocketeer;
 		}
 
-		abilityList = new List<Ability>(3);
+		abilityList = new List<Ability>(Ability.TotalAbilities);
 		
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Ability.TotalAbilities; i++)
 		{
 			Ability ability = hud.buttonAbilityList[i].GetComponent<Ability>();
 			ability.onActivate += OnActivateAbility;
@@ -222,7 +222,7 @@ public class Game : MonoBehaviour
 
 		if (UpgradeTree.IsUpgraded(UpgradeTree.Branch.Critical, 3))
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Hero.TotalHeroes; i++)
 			{
 				if (HeroStatus.IsAssigned((Hero.Id)i))
 				{
@@ -232,7 +232,7 @@ public class Game : MonoBehaviour
 		}
 		else if (UpgradeTree.IsUpgraded(UpgradeTree.Branch.Critical, 1))
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Hero.TotalHeroes; i++)
 			{
 				if (HeroStatus.IsAssigned((Hero.Id)i))
 				{
@@ -302,7 +302,7 @@ public class Game : MonoBehaviour
 		hud.buttonPause.gameObject.SetActive(Stage.IsCleared(1));
 		hud.buttonItems.onClick.AddListener(OnClickItems);
 
-		for (int i = 1; i < 4; i++)
+		for (int i = 1; i < Item.TotalItems; i++)
 		{
 			hud.buttonItemList[i].onClick.AddListener(OnClickItem);
 		}
@@ -318,7 +318,7 @@ public class Game : MonoBehaviour
 		{
 			Audio.PlayBgm("bgm gameplay 1", true);
 		}
-		else if (Stage.GetSelectedStage() < 30)
+		else if (Stage.GetSelectedStage() < Stage.FinalStage)
 		{
 			Audio.PlayBgm("bgm gameplay 2", true);
 		}
@@ -347,7 +347,7 @@ public class Game : MonoBehaviour
 
 	private void OnDestroy ()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Ability.TotalAbilities; i++)
 		{
 			abilityList[i].onActivate -= OnActivateAbility;
 		}
@@ -486,7 +486,6 @@ public class Game : MonoBehaviour
 					gunner.SetRotation(a);
 					positionDiff = lockedTarget.hitPoint - gunner.shootingPoint;
 					angle = Mathf.Atan2(positionDiff.y, positionDiff.x);
-					a = angle * 180 / Mathf.PI;
 					gunner.Shoot(angle);
 					DisplayAmmo();
 					Achievement.Submit(5, Achievement.Type.Sum, 1);
@@ -509,7 +508,6 @@ public class Game : MonoBehaviour
 					sniper.SetRotation(a);
 					positionDiff = target.hitPoint - sniper.shootingPoint;
 					angle = Mathf.Atan2(positionDiff.y, positionDiff.x);
-					a = angle * 180 / Mathf.PI;
 					sniper.Shoot(angle);
 					Achievement.Submit(6, Achievement.Type.Sum, 1);
 				}
@@ -1058,18 +1056,18 @@ public class Game : MonoBehaviour
 			if (Mathf.Abs(distance.x) < radius.x && Mathf.Abs(distance.y) < radius.y)
 			{
 				int damage = rocketeer.damage;
-				Vector2 position2 = t.hitPoint;
+				Vector2 hitPoint = t.hitPoint;
 
 				if (Random.IsSuccess(rocketeer.criticalChance))
 				{
 					damage = (int)(damage * criticalMultiplier);
-					AddLabel(LabelType.Critical, position2);
+					AddLabel(LabelType.Critical, hitPoint);
 					Achievement.Submit(19, Achievement.Type.Sum, 1);
 					Audio.PlaySfx("sfx critical " + Random.GetInteger(1, 2));
 				}
 				else if (Random.IsSuccess(20f))
 				{
-					AddLabel(LabelType.Hit, position2);
+					AddLabel(LabelType.Hit, hitPoint);
 				}
 				
 				t.ReduceHp(damage);
@@ -1238,7 +1236,7 @@ public class Game : MonoBehaviour
 	
 	private void OnTombSpawn ()
 	{
-		AddEnemy(Enemy.Id.Ghoul, (Vector2)(tomb.transform.position + new Vector3(Random.GetFloat(-1.5f, 1.5f), Random.GetFloat(-1.0f, 1.0f))));
+		AddEnemy(Enemy.Id.Ghoul, tomb.transform.position + new Vector3(Random.GetFloat(-1.5f, 1.5f), Random.GetFloat(-1.0f, 1.0f)));
 	}
 
 	private void OnTombDestroy (Tomb tomb)
@@ -1282,7 +1280,7 @@ public class Game : MonoBehaviour
 	private void AddBombCursor ()
 	{
 		placingBomb = true;
-		bombCursor = (Object.Instantiate(prefabs.bombCursor) as GameObject).transform;
+		bombCursor = Object.Instantiate(prefabs.bombCursor).transform;
 		bombCursor.SetParent(canvas, false);
 	}
 
@@ -1295,7 +1293,7 @@ public class Game : MonoBehaviour
 	{
 		bombActivated = false;
 		placingBomb = false;
-		bomb = (Object.Instantiate(prefabs.bomb) as GameObject).transform;
+		bomb = Object.Instantiate(prefabs.bomb).transform;
 		bomb.position = bombCursor.position;
 		bomb.FindChild("LWF").GetComponent<LWFLoader>().AddEventHandler("complete", OnBombExplode);
 		abilityList[(int)Ability.Id.Bomb].StartCooldown();
@@ -1406,8 +1404,8 @@ public class Game : MonoBehaviour
 
 	private void AddEffectHit (Vector2 position)
 	{
-		GameObject impactEffected = Object.Instantiate(prefabs.effectHit);
-		impactEffected.transform.position = position;
+		GameObject effect = Object.Instantiate(prefabs.effectHit);
+		effect.transform.position = position;
 	}
 
 	private void AddEffectGoldDrop (Vector2 position, int value)
@@ -1551,7 +1549,7 @@ public class Game : MonoBehaviour
 		}
 		else
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Ability.TotalAbilities; i++)
 			{
 				Ability.Id id = (Ability.Id)i;
 
@@ -1612,7 +1610,7 @@ public class Game : MonoBehaviour
 			IncreaseLife(value);
 			break;
 		case Item.Id.Refresh:
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Ability.TotalAbilities; i++)
 			{
 				abilityList[i].RefreshCooldown();
 			}
@@ -1706,7 +1704,7 @@ public class Game : MonoBehaviour
 
 	private void DisplayItems ()
 	{
-		for (int i = 1; i < 4; i++)
+		for (int i = 1; i < Item.TotalItems; i++)
 		{
 			hud.buttonItemList[i].transform.FindChild("Text Stock").GetComponent<Text>().text = "x " + Item.GetStock((Item.Id)i);
 		}
@@ -1804,7 +1802,7 @@ public class Game : MonoBehaviour
 	
 	private void ShowWindowSummary (bool cleared)
 	{
-		for (int i = 1; i < 3; i++)
+		for (int i = 1; i < Hero.TotalHeroes; i++)
 		{
 			Hero.Id id = (Hero.Id)i;
 			
@@ -2625,7 +2623,7 @@ public class Game : MonoBehaviour
 
 	private void ShowHeroSilence ()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Hero.TotalHeroes; i++)
 		{
 			if (HeroStatus.IsAssigned((Hero.Id)i))
 			{
@@ -2649,7 +2647,7 @@ public class Game : MonoBehaviour
 
 	private void ShowHeroSurprise ()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Hero.TotalHeroes; i++)
 		{
 			if (HeroStatus.IsAssigned((Hero.Id)i))
 			{

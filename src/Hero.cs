@@ -269,7 +269,7 @@ public class Hero : LWFObject
 	{
 		get
 		{
-			return (Vector2)shootingSpot.position;	
+			return shootingSpot.position;	
 		}
 	}
 	
