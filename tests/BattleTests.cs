@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5, the battle: each job from Engage on a stage, then the rules the jobs rest on.
+// The battle: each job from Engage on a stage, then the rules the jobs rest on.
 public class BattleTests
 {
 	const string Hud = "Canvas/HUD/";

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: stage 30, from Engage: the opening, the battle with the boss, and its defeat.
+// Stage 30, from Engage: the opening, the battle with the boss, and its defeat.
 public class FinalStageTests
 {
 	// A save with stage 29 cleared (stage 30 unlocked), the menu tutorials, abilities and enemies already seen; `prepare` adds to it. Then Engage on stage 30.

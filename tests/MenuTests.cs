@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the menu, its windows, the save data and progression.
+// The menu, its windows, the save data and progression.
 public class MenuTests
 {
 	const string Team = "Canvas/Window Team/", Upgrades = "Canvas/Window Upgrades/", Shop = "Canvas/Window Shop/", Info = "Canvas/Window Stage Info/";

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Issue 3: the store, rewarded ads, analytics and the LWF-driven steps, each from the start.
+// The store, rewarded ads, analytics and the LWF-driven steps, each from the start.
 public class OutsideTests
 {
 	static bool Music()

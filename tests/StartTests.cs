@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 2: the start, the screen, and back to the title.
+// The start, the screen, and back to the title.
 public class StartTests
 {
 	// A returning player past the menu tutorials, with what prepare adds; returns the save.
