@@ -17,13 +17,13 @@ public class Bullet : MonoBehaviour
 		_source = source;
 		this.speed = speed;
 		direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
-		previousPosition = (Vector2)transform.position;
+		previousPosition = transform.position;
 		transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, angle * 180 / Mathf.PI));
 	}
 
 	public void Move()
 	{
-		previousPosition = (Vector2)transform.position;
+		previousPosition = transform.position;
 		transform.position += (Vector3)(direction * speed);
 	}
 
@@ -42,7 +42,7 @@ public class Bullet : MonoBehaviour
 		}
 
 		Rect area = target.hitArea;
-		Vector2 position = (Vector2)transform.position;
+		Vector2 position = transform.position;
 		float distance = (position - previousPosition).magnitude;
 		int steps = Mathf.Max(1, Mathf.CeilToInt(distance / HitStep));
 

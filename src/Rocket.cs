@@ -23,7 +23,7 @@ public class Rocket : MonoBehaviour
 	// Flies on an arc leaving at `angle` (radians, upward) toward the end point, `speed` world units per move.
 	public void Initialize(Vector2 targetPosition, float angle, float speed)
 	{
-		start = (Vector2)transform.position;
+		start = transform.position;
 		end = targetPosition;
 		Vector2 difference = end - start;
 		Vector2 normal = new Vector2(-difference.y, difference.x);

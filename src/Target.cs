@@ -25,7 +25,7 @@ public class Target : MonoBehaviour
 	{
 		get
 		{
-			return (Vector2)transform.position;
+			return transform.position;
 		}
 	}
 }
